@@ -1,0 +1,1314 @@
+/*
+ * Keeps the draw history for one lottery on one betting platform and refreshes it on each poll.
+ * FetchAndStore drives a cycle. FetchNewRecords picks a platform-specific fetcher by comparing
+ * Platform with the shared instances in AppConfig. The fetcher parses "issue<TAB>code" lines into
+ * a batch, stops at the first line already in Records, and AppendNewRecords merges the batch into
+ * Records and NewRecords. The history is then sorted newest first, cut to MaxRecords and written
+ * either to a text file or, in OpenData mode, to ResultStore. Several fetchers also advance
+ * Platform.Expect and AppHelpers.NextExpect, and RefreshView hands the result to the main window.
+ */
+using IntelligentPlanning;
+using Models;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using static IntelligentPlanning.ConfigurationStatus;
+
+internal class TaskRunner
+{
+    /// <summary>
+    /// Consulted only when a fetched batch reaches a record already known; method_0 then decides
+    /// whether an empty batch still counts as success.
+    /// </summary>
+    private ProgressGate progressGate;
+
+    public LotteryContext Context;
+
+    /// <summary>
+    /// Number of records in ResultStore for this lottery in OpenData mode. It is -1 until
+    /// LoadRecords reads it, grows by one per line in AppendNewRecords, and is set to 0 when
+    /// CheckResetNeeded wipes the history; it is also passed to the main window.
+    /// </summary>
+    public int CachedCount = -1;
+
+    public LotteryType LotteryKind;
+
+    /// <summary>
+    /// History as "issue&lt;TAB&gt;code" lines (PK10 lines carry a date prefix from FormatRecord);
+    /// after FetchAndStore it is ordered newest first, so index 0 is the latest draw.
+    /// </summary>
+    public List<string> Records = new List<string>();
+
+    /// <summary>
+    /// Only the lines added during the current FetchAndStore call; cleared at its start and used in
+    /// OpenData mode to append just those lines to ResultStore.
+    /// </summary>
+    public List<string> NewRecords = new List<string>();
+
+    /// <summary>
+    /// Batch size at which a fetch that found no overlap with Records replaces the whole history; 0
+    /// turns that reset off.
+    /// </summary>
+    public int RequiredCount = 0;
+
+    /// <summary>
+    /// Upper bound on Records after each successful fetch; older lines beyond it are dropped.
+    /// </summary>
+    public int MaxRecords = 0;
+
+    public PTBase Platform;
+
+    public bool HasLastExpect = false;
+
+    /// <summary>
+    /// Issue of the newest stored draw in OpenData mode, set by UpdateLastExpect and cleared by
+    /// ResetLastExpect.
+    /// </summary>
+    public string LastExpect = "";
+
+    /// <summary>
+    /// Paging state for GetOpenData: the next page to request and the page count the server last
+    /// reported; FetchNewRecords puts them back to 1 and 2000 after a bulk download.
+    /// </summary>
+    public int DownLoadCount { get; set; } = 1;
+
+    public int DownLoadTotal { get; set; } = 2000;
+
+    /// <summary>
+    /// LoadRecords runs last because it derives the file name and store key from LotteryKind, so
+    /// the fields must be assigned first.
+    /// </summary>
+    public TaskRunner(ProgressGate progressGate, LotteryType lotteryType, PTBase platform, int requiredCount, int maxRecords)
+    {
+        this.progressGate = progressGate;
+        LotteryKind = lotteryType;
+        RequiredCount = requiredCount;
+        MaxRecords = maxRecords;
+        Platform = platform;
+        Context = new LotteryContext();
+        LoadRecords();
+    }
+
+    public void LoadRecords()
+    {
+        Context.DataDirectory = AppHelpers.smethod_59();
+        Context.LotteryCode = AppHelpers.smethod_300(LotteryKind);
+        // The path is plain concatenation, so smethod_59 has to return the directory with its
+        // trailing separator; a code of "PK10" gives DataDirectory + "PK10.txt".
+        Context.FilePath = Context.DataDirectory + Context.LotteryCode + ".txt";
+        Context.LotteryName = AppHelpers.smethod_299(LotteryKind);
+        if (!System.IO.Directory.Exists(Context.DataDirectory))
+        {
+            System.IO.Directory.CreateDirectory(Context.DataDirectory);
+        }
+        // In OpenData mode ResultStore holds the history and the text file only seeds it; in other
+        // modes the text file is read here and rewritten by FetchAndStore.
+        if (AppConfig.appType_0 == AppType.OpenData)
+        {
+            CachedCount = ResultStore.smethod_10(Context.LotteryCode);
+            // A -1 from smethod_10 is handled as an empty store: an existing file is sorted and
+            // copied into the store once, and CachedCount becomes its line count.
+            if (CachedCount == -1)
+            {
+                if (System.IO.File.Exists(Context.FilePath))
+                {
+                    Records = AppHelpers.smethod_41(Context.FilePath);
+                    Records.Sort();
+                    ResultStore.smethod_7(Records, Context.LotteryCode);
+                    CachedCount = Records.Count;
+                }
+                else
+                {
+                    // With no file yet, an empty one is created and CachedCount stays -1.
+                    System.IO.File.Create(Context.FilePath);
+                }
+            }
+            else
+            {
+                // The store already has data, so Records is filled from it with smethod_9 instead
+                // of from the file.
+                Records = ResultStore.smethod_9(Context.LotteryCode, 10);
+            }
+        }
+        else if (System.IO.File.Exists(Context.FilePath))
+        {
+            Records = AppHelpers.smethod_41(Context.FilePath);
+        }
+    }
+
+    /// <summary>
+    /// Fetches and, only on success, pushes Records, LotteryKind and CachedCount to the main window
+    /// through refreshListDelegate_0. Control.Invoke runs the delegate on the UI thread and blocks
+    /// until it returns, so the worker waits for the refresh.
+    /// </summary>
+    public bool RefreshView()
+    {
+        if (FetchAndStore())
+        {
+            Launcher.MainForm.Invoke(AppConfig.refreshListDelegate_0, new object[3] { Records, LotteryKind, CachedCount });
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Returns true only when FetchNewRecords succeeded and no later step threw; every exception is
+    /// swallowed and reported as false.
+    /// </summary>
+    public bool FetchAndStore()
+    {
+        try
+        {
+            NewRecords.Clear();
+            if (FetchNewRecords())
+            {
+                // Sort then Reverse gives descending string order, newest issue at index 0, which
+                // UpdateLastExpect and GetLatestSerial rely on. Ordering is by the whole line, so
+                // issue numbers of unequal width do not sort numerically, and PK10 lines sort by
+                // their date prefix first.
+                Records.Sort();
+                Records.Reverse();
+                if (Records.Count > MaxRecords)
+                {
+                    // Removes from the tail, the oldest lines: with 12 lines and MaxRecords 10,
+                    // indexes 11 and 10 go. A MaxRecords of 0 empties the list.
+                    for (int num = Records.Count - 1; num >= MaxRecords; num--)
+                    {
+                        Records.RemoveAt(num);
+                    }
+                }
+                UpdateLastExpect();
+                if (AppConfig.appType_0 == AppType.OpenData)
+                {
+                    // Only the new lines are appended to the store, in ascending order, and
+                    // Records is then reloaded from it with smethod_9.
+                    if (NewRecords.Count > 0)
+                    {
+                        NewRecords.Sort();
+                        ResultStore.smethod_7(NewRecords, Context.LotteryCode);
+                        Records = ResultStore.smethod_9(Context.LotteryCode, 10);
+                    }
+                }
+                else
+                {
+                    // Outside OpenData mode the whole trimmed list is written back to the file on
+                    // every successful fetch.
+                    AppHelpers.smethod_47(Context.FilePath, Records);
+                }
+                return true;
+            }
+        }
+        catch
+        {
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Returns true when there is something to save: queued lines, a platform fetch that accepted a
+    /// batch, or, outside OpenData mode while logged out, always, so FetchAndStore still sorts,
+    /// trims and saves the current list.
+    /// </summary>
+    public bool FetchNewRecords()
+    {
+        // Lines queued in list_11 take priority over any network call: Records is replaced by
+        // smethod_70's result, the queue is emptied and bool_17 is raised.
+        if (AppConfig.list_11.Count > 0)
+        {
+            Records = AppHelpers.smethod_70(AppConfig.list_11);
+            AppConfig.list_11.Clear();
+            AppConfig.bool_17 = true;
+            return true;
+        }
+        if (Platform.PTLoginStatus)
+        {
+            // Platforms are told apart by reference equality with the instances kept in AppConfig;
+            // a platform not matched here falls through to false.
+            int tLotteryID = Convert.ToInt32(Platform.GetBetsLotteryID(LotteryKind));
+            if (Platform == AppConfig.gdyl_0)
+            {
+                if (FetchGdylResults(tLotteryID))
+                {
+                    return true;
+                }
+            }
+            else if (Platform == AppConfig.sund_0)
+            {
+                if (FetchSundResults(tLotteryID))
+                {
+                    return true;
+                }
+            }
+            else if (Platform == AppConfig.fdyl || Platform == AppConfig.hryl)
+            {
+                if (fdyl_opencode(tLotteryID))
+                {
+                    return true;
+                }
+            }
+            else if (Platform == AppConfig.fbao_0 || Platform == AppConfig.shyl || Platform == AppConfig.wtyl || Platform == AppConfig.sjyl || Platform == AppConfig.mtyl)
+            {
+                if (AppConfig.bool_15)
+                {
+                    // GetOpenData returns true while more pages remain, so the loop walks the bulk
+                    // source page by page with a one-second pause; it also ends on the first
+                    // error.
+                    while (GetOpenData(GetOpenDataUrl(), GetTuhaoPlusUrl()))
+                    {
+                        System.Threading.Thread.Sleep(1000);
+                    }
+                    // Afterwards the bulk flag is cleared, bool_16 set, paging reset to 1 and 2000
+                    // and Records emptied before the regular fetch runs.
+                    AppConfig.bool_15 = false;
+                    AppConfig.bool_16 = true;
+                    DownLoadCount = 1;
+                    DownLoadTotal = 2000;
+                    Records.Clear();
+                }
+                if (FetchFbaoResults(tLotteryID))
+                {
+                    return true;
+                }
+            }
+            else if (Platform == AppConfig.qiyi_0 || Platform == AppConfig.ddyl_0 || Platform == AppConfig.xhui || Platform == AppConfig.lszx)
+            {
+                if (FetchXhuiResults(tLotteryID))
+                {
+                    return true;
+                }
+            }
+            else if (Platform == AppConfig.lgzx_0)
+            {
+                // Lgzx lotteries that CheckLotteryIsVR reports use a separate login and request
+                // path.
+                if (Platform.CheckLotteryIsVR(LotteryKind))
+                {
+                    if (FetchLgzxVrResults(tLotteryID))
+                    {
+                        return true;
+                    }
+                }
+                else if (FetchLgzxResults(tLotteryID))
+                {
+                    return true;
+                }
+            }
+        }
+        else if (AppConfig.appType_0 != AppType.OpenData)
+        {
+            // Outside OpenData mode a logged-out platform still counts as success.
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Downloads one page from the open-code service and merges it into Records; returns true only
+    /// when the response parsed and the page just read is not the last.
+    /// </summary>
+    private bool GetOpenData(string openDataUrl, string tuhaoPlusUrl)
+    {
+        bool flag = false;
+        try
+        {
+            string response = AppHelpers.smethod_220("");
+            string webDName = Context.LotteryCode;
+            string uri = string.Empty;
+            string value = string.Empty;
+            if (AppConfig.scaccountData_0.Configuration.LotteryMapping.TryGetValue(webDName, out value))
+            {
+                uri = string.Format(string.Format("{0}/api/opencode/{1}/{2}/{3}", AppInfo.OpenCodeUrl, value, DownLoadTotal, DownLoadCount));
+            }
+            string waander = "";
+            int num = 10000;
+            if (AppConfig.bool_16)
+            {
+                num = AppConfig.int_7;
+            }
+            HttpHelper.GetResponse(ref waander, uri, "GET", string.Empty, openDataUrl, num, "UTF-8", true, false, "");
+            // Without a mapping for this lottery code, uri and value stay empty and the response
+            // is used without smethod_201.
+            if (!string.IsNullOrEmpty(value))
+            {
+                string paramString = "FASHAO";
+                waander = AppHelpers.smethod_201(waander, paramString);
+            }
+            // An empty answer or "-1" ends paging; "-1" additionally raises bool_7.
+            if (waander == "" || waander == "-1")
+            {
+                if (waander == "-1")
+                {
+                    AppConfig.bool_7 = true;
+                }
+                return false;
+            }
+
+            var data = JsonConvert.DeserializeObject<OpenCode>(waander);
+            // Paging advances from the server's own counters: current 3 of total 5 sets
+            // DownLoadCount to 4 and returns true; current 4 sets it to 5, equal to the total, so
+            // the loop stops.
+            DownLoadCount = data.current + 1;
+            DownLoadTotal = data.total;
+
+            // Each draw becomes "issue<TAB>code" with commas removed, e.g. issue 1001 with code
+            // "1,2,3,4,5" gives "1001\t12345".
+            var array = data.Data.Select(t => string.Format("{0}{1}{2}", t.issue, '\t', t.code.Replace(",", string.Empty)));
+            foreach (var num3 in array)
+            {
+                // List.Contains scans the whole list, so lines repeated across pages are skipped
+                // at a cost linear in the size of Records for each line.
+                if (Records.Contains(num3))
+                {
+                }
+                else
+                {
+                    Records.Add(num3);
+                }
+            }
+            if (DownLoadCount == DownLoadTotal)
+            {
+                flag = false;
+            }
+            else
+            {
+                flag = true;
+            }
+        }
+        catch
+        {
+        }
+        return flag;
+    }
+
+    /// <summary>
+    /// Fetches a VR lottery on Lgzx and needs VRWebLoginMain to succeed first. The flow matches
+    /// FetchLgzxResults, except that the retry count and the decision to log in again come from
+    /// GetRetryCount and ShouldRelogin, and Platform.Token is read from the value after
+    /// "__RequestVerificationToken".
+    /// </summary>
+    private bool FetchLgzxVrResults(int lotteryId)
+    {
+        bool bAddData = false;
+        // Counters are per call: ParsedCount counts valid codes seen, SavedCount the distinct new
+        // ones collected.
+        Context.SavedCount = 0;
+        Context.ParsedCount = 0;
+        // Batch of new lines. Only the keys are used, so a line met twice in one response is kept
+        // once.
+        Dictionary<string, string> dictionary = new Dictionary<string, string>();
+        string waander = "";
+        try
+        {
+            if (!Platform.VRWebLoginMain(LotteryKind))
+            {
+                return false;
+            }
+            string indexCode = Platform.GetIndexCode(LotteryKind);
+            string indexLine = Platform.GetIndexLine();
+            HttpHelper.GetResponse(ref waander, indexCode, "GET", string.Empty, indexLine, 10000, "UTF-8", true, false, "");
+            string text = AppHelpers.smethod_256(waander, "\"OldIssues\":", "}]", 0);
+            int retryCount = GetRetryCount();
+            // A missing body, a missing history section or CheckBreakConnect counts as a dropped
+            // session; relogin is attempted only when ShouldRelogin agrees, and the call returns
+            // false without touching Records.
+            if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
+            {
+                if (ShouldRelogin())
+                {
+                    Platform.AgainLoginMain(LotteryKind, waander, retryCount, false);
+                }
+                return false;
+            }
+            Platform.int_0 = 0;
+            Platform.Expect = AppHelpers.smethod_256(waander, "GameSerialNumber\":\"", "\"", 0);
+            // Expect is taken from the first GameSerialNumber in the response and passed through
+            // smethod_301, the same step applied to each issue below.
+            Platform.Expect = AppHelpers.smethod_301(Platform.Expect, LotteryKind);
+            Platform.Token = AppHelpers.smethod_256(waander, "value=\"", "\"", waander.IndexOf("__RequestVerificationToken"));
+            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            bool flag = true;
+            // Splitting on "}," yields one piece per issue; the loop stops one short of the end,
+            // so the piece after the last separator is never parsed.
+            string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
+            for (int i = 0; i < array.Length - 1; i++)
+            {
+                string text3 = array[i];
+                string text4 = AppHelpers.smethod_256(text3, "GameSerialNumber\":\"", "\"", 0);
+                text4 = AppHelpers.smethod_301(text4, LotteryKind);
+                string text5 = AppHelpers.smethod_80(AppHelpers.smethod_256(text3, "GameWinningNumber\":\"", "\"", 0));
+                text5 = AppHelpers.smethod_306(text5, LotteryKind);
+                // Racing-style lotteries, matched by name, get their code reshaped with
+                // smethod_313 before validation.
+                if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("赛车") || Context.LotteryName.Contains("游泳") || Context.LotteryName.Contains("快艇"))
+                {
+                    text5 = AppHelpers.smethod_313(text5);
+                }
+                if (IsValidOpenCode(text5))
+                {
+                    string text6 = text4 + "\t" + text5;
+                    text6 = FormatRecord(text6);
+                    Context.ParsedCount++;
+                    // The first line already in Records ends the scan. bAddData becomes true when
+                    // earlier lines were collected or, with an empty batch, when
+                    // progressGate.method_0 returns false; clearing flag marks that overlap was
+                    // found.
+                    if (knownRecords.ContainsKey(text6))
+                    {
+                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        flag = false;
+                        break;
+                    }
+                    if (!dictionary.ContainsKey(text6))
+                    {
+                        dictionary[text6] = "";
+                        Context.SavedCount++;
+                    }
+                }
+            }
+            // CheckResetNeeded only runs when no overlap was found; its effect comes through the
+            // ref argument and its return value is not used.
+            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            {
+            }
+        }
+        catch
+        {
+        }
+        // Runs whether or not the try body threw; with bAddData still false nothing is added.
+        AppendNewRecords(bAddData, dictionary);
+        return bAddData;
+    }
+
+    /// <summary>
+    /// Lgzx fetch: posts the lottery id, takes the OldIssues array from the reply, and on a broken
+    /// reply always calls AgainLoginMain with 10.
+    /// </summary>
+    private bool FetchLgzxResults(int lotteryId)
+    {
+        bool bAddData = false;
+        Context.SavedCount = 0;
+        Context.ParsedCount = 0;
+        Dictionary<string, string> dictionary = new Dictionary<string, string>();
+        string waander = "";
+        try
+        {
+            string indexCode = Platform.GetIndexCode(LotteryKind);
+            string lotteryLine = Platform.GetLotteryLine(LotteryKind, false);
+            string postdata = string.Format("lotteryGameId={0}", lotteryId);
+            HttpHelper.GetResponse(ref waander, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
+            string text = AppHelpers.smethod_256(waander, "\"OldIssues\":[", "]", 0);
+            if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
+            {
+                Platform.AgainLoginMain(LotteryKind, waander, 10, false);
+                return false;
+            }
+            Platform.int_0 = 0;
+            Platform.Expect = AppHelpers.smethod_256(waander, "GameSerialNumber\":\"", "\"", 0);
+            Platform.Expect = AppHelpers.smethod_301(Platform.Expect, LotteryKind);
+            // Prize is derived once from UserReturnPoint: a value of 5 gives 1800 + 5 × 2 × 10 =
+            // 1900. A non-numeric value throws inside the try, so that poll returns false.
+            if (Platform.Prize == "")
+            {
+                string s = AppHelpers.smethod_256(waander, "\"UserReturnPoint\":", ",", 0);
+                Platform.Prize = (1800.0 + Convert.ToDouble(s) * 2.0 * 10.0).ToString();
+            }
+            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            bool flag = true;
+            string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
+            for (int i = 0; i < array.Length - 1; i++)
+            {
+                string text3 = array[i];
+                string text4 = AppHelpers.smethod_256(text3, "GameSerialNumber\":\"", "\"", 0);
+                text4 = AppHelpers.smethod_301(text4, LotteryKind);
+                string text5 = AppHelpers.smethod_80(AppHelpers.smethod_256(text3, "GameWinningNumber\":\"", "\"", 0));
+                text5 = AppHelpers.smethod_306(text5, LotteryKind);
+                if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
+                {
+                    text5 = AppHelpers.smethod_313(text5);
+                }
+                else if (Context.LotteryName.Contains("11选5"))
+                {
+                    text5 = AppHelpers.smethod_311(text5);
+                }
+                if (IsValidOpenCode(text5))
+                {
+                    string text6 = text4 + "\t" + text5;
+                    text6 = FormatRecord(text6);
+                    Context.ParsedCount++;
+                    if (knownRecords.ContainsKey(text6))
+                    {
+                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        flag = false;
+                        break;
+                    }
+                    if (!dictionary.ContainsKey(text6))
+                    {
+                        dictionary[text6] = "";
+                        Context.SavedCount++;
+                    }
+                }
+            }
+            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            {
+            }
+        }
+        catch (WebException ex)
+        {
+            // A 403 from the platform is recorded in AppStatus.ErrorMessage and shown as the
+            // warning; other web errors leave no trace.
+            if (ex.Response != null && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Forbidden)
+            {
+                string errorMsg = "平台开奖返回403，请联系平台客服确认。";
+                AppStatus.ErrorMessage.Add(new ExecutionHistory
+                {
+                    Type = "开奖失败",
+                    Message = errorMsg,
+                    DateTime = DateTime.Now
+                });
+                AppStatus.WarnMessage = errorMsg;
+            }
+        }
+        catch
+        {
+        }
+        AppendNewRecords(bAddData, dictionary);
+        return bAddData;
+    }
+
+    /// <summary>
+    /// Gdyl fetch, like FetchLgzxResults but with 1850 as the Prize base, issue numbers used as
+    /// received without smethod_301, and the next issue tracked from the parsed JSON model.
+    /// </summary>
+    private bool FetchGdylResults(int lotteryId)
+    {
+        bool bAddData = false;
+        Context.SavedCount = 0;
+        Context.ParsedCount = 0;
+        Dictionary<string, string> dictionary = new Dictionary<string, string>();
+        string waander = "";
+        try
+        {
+            string indexCode = Platform.GetIndexCode(LotteryKind);
+            string lotteryLine = Platform.GetLotteryLine(LotteryKind, false);
+            string postdata = string.Format("lotteryGameId={0}", lotteryId);
+            HttpHelper.GetResponse(ref waander, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
+            string text = AppHelpers.smethod_256(waander, "\"OldIssues\":[", "]", 0);
+            if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
+            {
+                Platform.AgainLoginMain(LotteryKind, waander, 10, false);
+                return false;
+            }
+            Platform.int_0 = 0;
+            if (Platform.Prize == "")
+            {
+                string s = AppHelpers.smethod_256(waander, "\"UserReturnPoint\":", ",", 0);
+                Platform.Prize = (1850.0 + Convert.ToDouble(s) * 2.0 * 10.0).ToString();
+            }
+            // The same reply is read twice: as text for the history and as GdylOpenCode for the
+            // next-issue logic below.
+            GdylOpenCode gdylOpenCode = JsonConvert.DeserializeObject<GdylOpenCode>(waander);
+            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            bool flag = true;
+            string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
+            for (int i = 0; i < array.Length - 1; i++)
+            {
+                string waander2 = array[i];
+                string text3 = AppHelpers.smethod_256(waander2, "GameSerialNumber\":\"", "\"", 0);
+                string text4 = AppHelpers.smethod_80(AppHelpers.smethod_256(waander2, "GameWinningNumber\":\"", "\"", 0));
+                text4 = AppHelpers.smethod_306(text4, LotteryKind);
+                if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
+                {
+                    text4 = AppHelpers.smethod_313(text4);
+                }
+                else if (Context.LotteryName.Contains("11选5"))
+                {
+                    text4 = AppHelpers.smethod_311(text4);
+                }
+                if (IsValidOpenCode(text4))
+                {
+                    string text5 = text3 + "\t" + text4;
+                    text5 = FormatRecord(text5);
+                    Context.ParsedCount++;
+                    if (knownRecords.ContainsKey(text5))
+                    {
+                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        flag = false;
+                        break;
+                    }
+                    if (!dictionary.ContainsKey(text5))
+                    {
+                        dictionary[text5] = "";
+                        Context.SavedCount++;
+                    }
+                }
+            }
+            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            {
+            }
+            // On the first poll Expect is taken from OddsRestrict.SerialNumber. Later it advances
+            // to that value only when the current Expect already has a winning number in OldIssues
+            // or is not listed there; an issue listed without a result keeps Expect unchanged.
+            if (string.IsNullOrEmpty(Platform.Expect))
+            {
+                Platform.Expect = gdylOpenCode.OddsRestrict.SerialNumber;
+                AppHelpers.NextExpect = Platform.Expect;
+            }
+            else
+            {
+                string text6 = gdylOpenCode.OldIssues.FirstOrDefault(t => t.GameSerialNumber.Equals(Platform.Expect))?.GameWinningNumber;
+                var result = gdylOpenCode?.OldIssues?.Exists(t => t.GameSerialNumber.Equals(Platform.Expect));
+                if (!string.IsNullOrEmpty(text6) || !result.GetValueOrDefault())
+                {
+                    Platform.Expect = gdylOpenCode.OddsRestrict.SerialNumber;
+                    AppHelpers.NextExpect = Platform.Expect;
+                }
+            }
+        }
+        catch (WebException ex)
+        {
+            if (ex.Response != null && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Forbidden)
+            {
+                string errorMsg = "平台开奖返回403，请联系平台客服确认。";
+                AppStatus.ErrorMessage.Add(new ExecutionHistory
+                {
+                    Type = "开奖失败",
+                    Message = errorMsg,
+                    DateTime = DateTime.Now
+                });
+                AppStatus.WarnMessage = errorMsg;
+            }
+        }
+        catch
+        {
+        }
+        AppendNewRecords(bAddData, dictionary);
+        return bAddData;
+    }
+
+    /// <summary>
+    /// Sund fetch: posts the id as a JSON body and reads entries whose issue is in "n" and code in
+    /// "o".
+    /// </summary>
+    private bool FetchSundResults(int lotteryId)
+    {
+        bool bAddData = false;
+        Context.SavedCount = 0;
+        Context.ParsedCount = 0;
+        Dictionary<string, string> dictionary = new Dictionary<string, string>();
+        string waander = "";
+        try
+        {
+            string indexCode = Platform.GetIndexCode(LotteryKind);
+            string indexLine = Platform.GetIndexLine();
+            // Parentheses stand in for braces because string.Format treats braces as placeholders;
+            // id 5 becomes {"data":5} after the replacements.
+            string postdata = string.Format("(\"data\":{0})", lotteryId).Replace("(", "{").Replace(")", "}");
+            HttpHelper.GetResponse1(ref waander, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
+            string text = AppHelpers.smethod_256(waander, "\"data\":[{", "}]", 0);
+            int retryCount = GetRetryCount();
+            if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
+            {
+                if (ShouldRelogin())
+                {
+                    Platform.AgainLoginMain(LotteryKind, waander, retryCount, false);
+                }
+                return false;
+            }
+            Platform.int_0 = 0;
+            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            bool flag = true;
+            // Entries here are split on "},{" and every piece is parsed, including the last.
+            string[] array = Microsoft.VisualBasic.Strings.Split(text, "},{", -1, Microsoft.VisualBasic.CompareMethod.Binary);
+            for (int i = 0; i < array.Length; i++)
+            {
+                string text3 = array[i];
+                string text4 = AppHelpers.smethod_256(text3, "\"n\":\"", "\"", 0);
+                // The issue goes through GetAppExpect and then smethod_301; smethod_306 is skipped
+                // for 11选5 codes.
+                text4 = Platform.GetAppExpect(LotteryKind, text4, false);
+                text4 = AppHelpers.smethod_301(text4, LotteryKind);
+                string text5 = AppHelpers.smethod_256(text3, "\"o\":\"", "\"", 0);
+                if (!Context.LotteryName.Contains("11选5"))
+                {
+                    text5 = AppHelpers.smethod_306(text5, LotteryKind);
+                }
+                if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
+                {
+                    text5 = AppHelpers.smethod_313(text5);
+                }
+                if (IsValidOpenCode(text5))
+                {
+                    string text6 = text4 + "\t" + text5;
+                    text6 = FormatRecord(text6);
+                    Context.ParsedCount++;
+                    if (knownRecords.ContainsKey(text6))
+                    {
+                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        flag = false;
+                        break;
+                    }
+                    if (!dictionary.ContainsKey(text6))
+                    {
+                        dictionary[text6] = "";
+                        Context.SavedCount++;
+                    }
+                }
+            }
+            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            {
+            }
+        }
+        catch (WebException ex)
+        {
+            if (ex.Response != null && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Forbidden)
+            {
+                string errorMsg = "平台开奖返回403，请联系平台客服确认。";
+                AppStatus.ErrorMessage.Add(new ExecutionHistory
+                {
+                    Type = "开奖失败",
+                    Message = errorMsg,
+                    DateTime = DateTime.Now
+                });
+                AppStatus.WarnMessage = errorMsg;
+            }
+        }
+        catch
+        {
+        }
+        AppendNewRecords(bAddData, dictionary);
+        return bAddData;
+    }
+
+    /// <summary>
+    /// Fdyl/Hryl fetch using two GET requests: the drawings endpoint for the next issue, then the
+    /// index endpoint for history. No IsValidOpenCode check is applied here.
+    /// </summary>
+    private bool fdyl_opencode(int lotteryId)
+    {
+        bool bAddData = false;
+        Context.SavedCount = 0;
+        Context.ParsedCount = 0;
+        Dictionary<string, string> dictionary = new Dictionary<string, string>();
+        string resp = string.Empty;
+        try
+        {
+            string indexCode = Platform.GetIndexCode(LotteryKind);
+            string lottery1 = $"{Platform.GetLine()}/api/v1/lotteries/ids={Platform.GetBetsLotteryID(LotteryKind)}/drawings";
+            string indexLine = Platform.GetIndexLine();
+            HttpHelper.GetResponse1(ref resp, lottery1, "GET", "", indexLine, 10000, "UTF-8", true, "", false);
+            var res = JsonConvert.DeserializeObject<List<OpenCodeData>>(resp);
+            // A null or empty first list makes these lines throw; the catch then leaves bAddData
+            // false and nothing is merged.
+            var item = res.FirstOrDefault();
+            // Expect moves to next.issue only when the first drawing already carries an opencode.
+            if (!string.IsNullOrEmpty(item.opencode))
+            {
+                Platform.Expect = res.FirstOrDefault().next.issue;
+                AppHelpers.NextExpect = Platform.Expect;
+            }
+            HttpHelper.GetResponse1(ref resp, indexCode, "GET", "", indexLine, 10000, "UTF-8", true, "", false);
+            // Ordered by issue in descending string order, so the newest comes first and the scan
+            // stops at the newest known line.
+            var list = JsonConvert.DeserializeObject<List<OpenCodeData>>(resp).OrderByDescending(t => t.issue);
+            Platform.int_0 = 0;
+            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            bool flag = true;
+            foreach (var item2 in list)
+            {
+                if (item2.opencode == null)
+                {
+                    continue;
+                }
+                Context.ParsedCount++;
+                // Commas are removed except for 11选5 and PK10/飞艇, which keep the code as sent.
+                string text = item2.opencode.Replace(",", string.Empty);
+                if (Context.LotteryName.Contains("11选5"))
+                {
+                    text = item2.opencode;
+                }
+                if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
+                {
+                    text = item2.opencode;
+                }
+                string text2 = item2.issue + "\t" + text;
+                text2 = FormatRecord(text2);
+                if (knownRecords.ContainsKey(text2))
+                {
+                    bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                    flag = false;
+                    break;
+                }
+                if (!dictionary.ContainsKey(item2.issue))
+                {
+                    dictionary[text2] = string.Empty;
+                    Context.SavedCount++;
+                }
+            }
+            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            {
+            }
+        }
+        catch (WebException ex)
+        {
+            if (ex.Response != null && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Forbidden)
+            {
+                string errorMsg = "平台开奖返回403，请联系平台客服确认。";
+                AppStatus.ErrorMessage.Add(new ExecutionHistory
+                {
+                    Type = "开奖失败",
+                    Message = errorMsg,
+                    DateTime = DateTime.Now
+                });
+                AppStatus.WarnMessage = errorMsg;
+            }
+        }
+        catch (Exception)
+        {
+        }
+        AppendNewRecords(bAddData, dictionary);
+        return bAddData;
+    }
+
+    /// <summary>
+    /// Fbao-group fetch through a query for the last 20 results plus the current cycle. Unlike the
+    /// others it merges inside the try and returns false on any exception, so a failed poll never
+    /// adds lines.
+    /// </summary>
+    private bool FetchFbaoResults(int lotteryId)
+    {
+        bool bAddData = false;
+        Context.SavedCount = 0;
+        Context.ParsedCount = 0;
+        Dictionary<string, string> dictionary = new Dictionary<string, string>();
+        string waander = "";
+        string indexCode;
+        string indexLine;
+        string postdata;
+        try
+        {
+            indexCode = Platform.GetIndexCode(LotteryKind);
+            indexLine = Platform.GetIndexLine();
+            int num = 20;
+            // The template avoids literal braces for string.Format: round brackets stand where
+            // braces would be and square brackets where round ones would be. After formatting and
+            // ReplacePostdataChar, the square brackets are turned back into round ones.
+            string text = "(\"operationName\":\"GetLotteryCycle\",\"variables\":(\"game_id\":{0},\"row_count\":{1}),\"query\":\"query GetLotteryCycle[$game_id: Int!, $row_count: Int] (\n  LotteryGame[game_id: $game_id] (\n    game_id\n    game_value\n    lottery_cycle_now (\n      now_cycle_id\n      now_cycle_value\n      now_cycle_count_down\n      last_cycle_value\n      last_cycle_game_result\n      future_cycle_list (\n        cycle_id\n        cycle_value\n        __typename\n      )\n      __typename\n    )\n    lottery_result_history[row_count: $row_count] (\n      cycle_value\n      game_result\n      open_time\n      __typename\n    )\n    __typename\n  )\n)\n\")";
+            postdata = string.Format(text, Platform.GetBetsLotteryID(LotteryKind), num);
+            postdata = Platform.ReplacePostdataChar(postdata).Replace("[", "(").Replace("]", ")");
+            HttpHelper.GetResponse1(ref waander, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
+            string text2 = AppHelpers.smethod_256(waander, "\"lottery_result_history\":[{", "}]", 0);
+            // Platform.bool_0 also forces a relogin, here with 3.
+            if (waander == "" || text2 == "" || Platform.CheckBreakConnect(waander) || Platform.bool_0)
+            {
+                Platform.AgainLoginMain(LotteryKind, waander, 3, false);
+                return false;
+            }
+            Platform.int_0 = 0;
+            FbaoOpenCode fbaoOpenCode = JsonConvert.DeserializeObject<FbaoOpenCode>(waander);
+            string text3 = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_value;
+            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            bool flag = true;
+            foreach (lottery_result_history item in fbaoOpenCode.data.LotteryGame.lottery_result_history)
+            {
+                if (item.game_result == null)
+                {
+                    continue;
+                }
+                Context.ParsedCount++;
+                string value = item.cycle_value;
+                // Results are concatenated without a separator, except for PK10, 飞艇 and 11选5,
+                // which are joined with commas. No IsValidOpenCode check is applied.
+                string text5 = string.Join(string.Empty, item.game_result.ToArray());
+                if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇") || Context.LotteryName.Contains("11选5"))
+                {
+                    text5 = string.Join(",", item.game_result.ToArray());
+                }
+                else if (LotteryKind == LotteryType.BNBTCUPDOWN)
+                {
+                    decimal.TryParse(item.game_result[0], out var result);
+                    decimal.TryParse(item.game_result[1], out var result2);
+                    decimal d = result / result2;
+                    string text6 = "平";
+                    if (d > 0m)
+                    {
+                        text6 = "涨";
+                    }
+                    else if (d < 0m)
+                    {
+                        text6 = "跌";
+                    }
+                    string text7 = "+";
+                    if (result < 0m)
+                    {
+                        text7 = string.Empty;
+                    }
+                    text5 = string.Format("{0} {1}{2:f2}({3:P2})", text6, text7, result, d);
+                }
+                string text8 = value + "\t" + text5;
+                text8 = FormatRecord(text8);
+                if (knownRecords.ContainsKey(text8))
+                {
+                    bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                    flag = false;
+                    break;
+                }
+                if (!dictionary.ContainsKey(item.cycle_value))
+                {
+                    dictionary[text8] = string.Empty;
+                    Context.SavedCount++;
+                }
+            }
+            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            {
+            }
+            AppendNewRecords(bAddData, dictionary);
+            // The first poll takes Expect and ExpectID from lottery_cycle_now; later polls refresh
+            // them only once last_cycle_game_result is present.
+            if (string.IsNullOrEmpty(Platform.Expect))
+            {
+                Platform.Expect = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_value;
+                Platform.ExpectID = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_id;
+                AppHelpers.NextExpect = Platform.Expect;
+            }
+            else
+            {
+                var result4 = fbaoOpenCode.data?.LotteryGame?.lottery_cycle_now.last_cycle_game_result != null;
+                if (result4)
+                {
+                    Platform.Expect = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_value;
+                    Platform.ExpectID = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_id;
+                    AppHelpers.NextExpect = Platform.Expect;
+                }
+            }
+        }
+        catch (WebException ex)
+        {
+            if (ex.Response != null && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Forbidden)
+            {
+                string errorMsg = "平台开奖返回403，请联系平台客服确认。";
+                AppStatus.ErrorMessage.Add(new ExecutionHistory
+                {
+                    Type = "开奖失败",
+                    Message = errorMsg,
+                    DateTime = DateTime.Now
+                });
+                AppStatus.WarnMessage = errorMsg;
+            }
+            return false;
+        }
+        catch
+        {
+            return false;
+        }
+        return bAddData;
+    }
+
+    /// <summary>
+    /// Xhui-group fetch requesting 20 past issues; codes lose their commas except for PK10, 飞艇 and
+    /// 11选5, and the next issue comes from CurrentIssue.
+    /// </summary>
+    private bool FetchXhuiResults(int lotteryId)
+    {
+        bool bAddData = false;
+        Context.SavedCount = 0;
+        Context.ParsedCount = 0;
+        Dictionary<string, string> dictionary = new Dictionary<string, string>();
+        string resp = "";
+        try
+        {
+            string indexCode = Platform.GetIndexCode(LotteryKind);
+            string lotteryLine = Platform.GetLotteryLine(LotteryKind, false);
+            string postdata = "{\"OldIssueLength\":20}";
+            HttpHelper.GetResponse(ref resp, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
+            string text = AppHelpers.smethod_256(resp, "\"OldIssues\":[", "]", 0);
+            if (resp == "" || text == "" || Platform.CheckBreakConnect(resp))
+            {
+                Platform.AgainLoginMain(LotteryKind, resp, 10, false);
+                return false;
+            }
+            Platform.int_0 = 0;
+            XhuiOpenCode xhuiOpenCode = JsonConvert.DeserializeObject<XhuiOpenCode>(resp);
+            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            bool flag = true;
+            foreach (OldIssue oldIssue in xhuiOpenCode.OldIssues)
+            {
+                if (!string.IsNullOrEmpty(oldIssue.WinningNumber))
+                {
+                    Context.ParsedCount++;
+                    string text4 = oldIssue.WinningNumber.Replace(",", string.Empty);
+                    if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
+                    {
+                        text4 = oldIssue.WinningNumber;
+                    }
+                    else if (Context.LotteryName.Contains("11选5"))
+                    {
+                        text4 = oldIssue.WinningNumber;
+                    }
+                    string text5 = oldIssue.SerialNumber + "\t" + text4;
+                    text5 = FormatRecord(text5);
+                    if (knownRecords.ContainsKey(text5))
+                    {
+                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        flag = false;
+                        break;
+                    }
+                    if (!dictionary.ContainsKey(oldIssue.SerialNumber))
+                    {
+                        dictionary[text5] = string.Empty;
+                        Context.SavedCount++;
+                    }
+                }
+            }
+            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            {
+            }
+            // Merging happens inside the try here, so an exception before it discards the batch.
+            AppendNewRecords(bAddData, dictionary);
+
+            // Expect starts from CurrentIssue and advances to it when the tracked issue already
+            // has a winning number or no longer appears in OldIssues.
+            if (string.IsNullOrEmpty(Platform.Expect))
+            {
+                Platform.Expect = xhuiOpenCode.CurrentIssue.SerialNumber;
+                AppHelpers.NextExpect = Platform.Expect;
+            }
+            else
+            {
+                string text6 = xhuiOpenCode.OldIssues.FirstOrDefault(t => t.SerialNumber.Equals(Platform.Expect))?.WinningNumber;
+                var result1 = xhuiOpenCode?.OldIssues?.Exists(t => t.SerialNumber.Equals(Platform.Expect));
+                if (!string.IsNullOrEmpty(text6) || !result1.GetValueOrDefault())
+                {
+                    Platform.Expect = xhuiOpenCode.CurrentIssue.SerialNumber;
+                    AppHelpers.NextExpect = Platform.Expect;
+                }
+            }
+        }
+        catch (WebException ex)
+        {
+            if (ex.Response != null && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Forbidden)
+            {
+                string errorMsg = "平台开奖返回403，请联系平台客服确认。";
+                AppStatus.ErrorMessage.Add(new ExecutionHistory
+                {
+                    Type = "开奖失败",
+                    Message = errorMsg,
+                    DateTime = DateTime.Now
+                });
+                AppStatus.WarnMessage = errorMsg;
+            }
+        }
+        catch
+        {
+        }
+        return bAddData;
+    }
+
+    /// <summary>
+    /// The only place that merges a batch: each key goes to both Records and NewRecords, and
+    /// CachedCount grows by one per key. Nothing is added unless addData is true and a batch is
+    /// given.
+    /// </summary>
+    private void AppendNewRecords(bool addData, Dictionary<string, string> pAddData = null)
+    {
+        if (addData && pAddData != null)
+        {
+            foreach (string key in pAddData.Keys)
+            {
+                Records.Add(key);
+                NewRecords.Add(key);
+                CachedCount++;
+            }
+        }
+    }
+
+    /// <summary>
+    /// First field of the first line, the newest after sorting, or "" when Records is empty; for
+    /// PK10 the field includes the date prefix.
+    /// </summary>
+    public string GetLatestSerial()
+    {
+        return (Records.Count > 0) ? Records[0].Split('\t')[0] : "";
+    }
+
+    /// <summary>
+    /// Decides whether a batch that never met a known line replaces the history. With RequiredCount
+    /// 20, a batch of 20 or more clears Records, the store (smethod_11) and CachedCount and sets
+    /// addData. A single-line batch also resets when its issue differs from smethod_285 of the
+    /// newest stored issue, and is simply accepted when they match. Otherwise it returns false and
+    /// addData stays as it was, so a batch of 5 is dropped.
+    /// </summary>
+    private bool CheckResetNeeded(Dictionary<string, string> pAddData, ref bool addData)
+    {
+        if (RequiredCount != 0)
+        {
+            bool flag2 = pAddData.Count >= RequiredCount;
+            bool flag3 = false;
+            if (pAddData.Count == 1)
+            {
+                List<string> list = AppHelpers.smethod_187(pAddData);
+                string text = list[0].Split('\t')[0];
+                string text2 = GetLatestSerial();
+                if (AppHelpers.smethod_285(text2, "") != text)
+                {
+                    flag3 = true;
+                }
+                else
+                {
+                    addData = true;
+                }
+            }
+            if (flag2 || flag3)
+            {
+                Records.Clear();
+                ResultStore.smethod_11(Context.LotteryCode);
+                CachedCount = 0;
+                addData = true;
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Only length is checked, except that GPSSC also needs smethod_182; a group not listed rejects
+    /// every code, so the validating fetchers then save nothing.
+    /// </summary>
+    private bool IsValidOpenCode(string openCode)
+    {
+        int length = openCode.Length;
+        switch (AppHelpers.smethod_321(Context.LotteryName, Context.LotteryCode))
+        {
+            case LotteryGroup.GPSSC:
+                return length == 5 && AppHelpers.smethod_182(openCode);
+            case LotteryGroup.GP11X5:
+                return length == 14;
+            case LotteryGroup.GPPK10:
+                return length == 20;
+            case LotteryGroup.GP3D:
+                return length == 3;
+            default:
+                return false;
+        }
+    }
+
+    /// <summary>
+    /// For the code "PK10" only, prefixes the issue with a date: dictionary_6's entry for that
+    /// issue, or else today's date as yyyy-MM-dd, so "1001\tcode" becomes "&lt;date&gt;
+    /// 1001\tcode". The input must contain a tab, or indexing the second field throws. Known lines
+    /// are matched by their full text, so the prefix decides whether a draw counts as stored.
+    /// </summary>
+    private string FormatRecord(string record)
+    {
+        string str_ = record;
+        if (Context.LotteryCode == "PK10")
+        {
+            string text = str_.Split('\t')[0];
+            string text2 = str_.Split('\t')[1];
+            string text3 = DateTime.Now.ToString("yyyy-MM-dd");
+            if (AppConfig.dictionary_6.ContainsKey(text))
+            {
+                text3 = AppConfig.dictionary_6[text];
+            }
+            str_ = text3 + " " + text + "\t" + text2;
+        }
+        return str_;
+    }
+
+    /// <summary>
+    /// Returns 3 by default and 100 in OpenData mode; the VR and Sund fetchers pass it to
+    /// AgainLoginMain.
+    /// </summary>
+    private int GetRetryCount(int defaultCount = 3)
+    {
+        int result = defaultCount;
+        if (AppConfig.appType_0 == AppType.OpenData)
+        {
+            result = 100;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// True outside OpenData mode; in OpenData mode only when dictionary_9 maps this platform's
+    /// PTName to this lottery code. A missing PTName key throws, which the callers' catch turns
+    /// into a false return.
+    /// </summary>
+    private bool ShouldRelogin()
+    {
+        bool result = false;
+        if (AppConfig.appType_0 != AppType.OpenData || AppConfig.dictionary_9[Platform.PTName] == Context.LotteryCode)
+        {
+            result = true;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Clears the last-issue state; UpdateLastExpect fills LastExpect again on the next successful
+    /// fetch in OpenData mode.
+    /// </summary>
+    public void ResetLastExpect()
+    {
+        HasLastExpect = false;
+        LastExpect = "";
+    }
+
+    /// <summary>
+    /// OpenData mode only: takes the newest line's issue, keeps the text after the first space for
+    /// PK10 to drop the date, and stores smethod_285's result in LastExpect. A malformed line is
+    /// ignored and LastExpect keeps its value.
+    /// </summary>
+    private void UpdateLastExpect()
+    {
+        try
+        {
+            if (AppConfig.appType_0 == AppType.OpenData && Records.Count > 0)
+            {
+                string text = Records[0];
+                string[] array = text.Split('\t');
+                string str = array[0];
+                if (LotteryKind == LotteryType.PK10)
+                {
+                    string[] array2 = str.Split(' ');
+                    str = array2[1];
+                }
+                LastExpect = AppHelpers.smethod_285(str, Context.LotteryCode);
+            }
+        }
+        catch
+        {
+        }
+    }
+
+    /// <summary>
+    /// Per-lottery naming, path and counters, filled by LoadRecords; SavedCount and ParsedCount are
+    /// reset by each fetch.
+    /// </summary>
+    public class LotteryContext
+    {
+        public string DataDirectory = "";
+
+        public string FilePath = "";
+
+        public int SavedCount = 0;
+
+        public int ParsedCount = 0;
+
+        public string LotteryName = "";
+
+        public string LotteryCode = "";
+    }
+
+    public static string GetOpenDataUrl()
+    {
+        return AppConfig.scaccountData_0.Configuration.OpenDataUrl;
+    }
+
+    public static string GetTuhaoPlusUrl()
+    {
+        // The file name is appended directly, so OpenDataUrl has to end with its path separator.
+        return GetOpenDataUrl() + "TUHAOPLUS.ashx";
+    }
+}
