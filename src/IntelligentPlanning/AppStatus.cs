@@ -55,7 +55,7 @@ namespace IntelligentPlanning
 
         public static string AppVer { get { return "2.84"; } }
 
-        public static string OpenCodeUrl { get { return "http://opencode-api.example"; } }
+        public static string OpenCodeUrl { get { return System.Configuration.ConfigurationManager.AppSettings["OpenCodeUrl"] ?? "http://opencode-api.example"; } }
 
         public static string CscUrl { get { return "http://csc-api.example"; } }
 

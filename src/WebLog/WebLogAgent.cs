@@ -12,7 +12,7 @@ namespace WebLog
 
         private const string TAG = "pcbot-{0}";
 
-        private const string LOG_URL = "https://log-push.example";
+        private static readonly string LOG_URL = System.Configuration.ConfigurationManager.AppSettings["LogUrl"] ?? "https://log-push.example";
 
         public static string ProductName { get; set; }
 

@@ -1,0 +1,58 @@
+/*
+ * The start: reads the settings, logs the chosen platform in, opens the main window and, once it
+ * is up, refreshes the history every AppInfo.OpenCodeInterval on a background thread.
+ */
+using IntelligentPlanning;
+using System;
+using System.Collections.Specialized;
+using System.Configuration;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using 奇亿挂机软件;
+using static IntelligentPlanning.ConfigurationStatus;
+
+public static class Launcher
+{
+    public static FormMain MainForm;
+
+    [STAThread]
+    public static void Main()
+    {
+        NameValueCollection settings = ConfigurationManager.AppSettings;
+        AppConfig.appType_0 = (AppType)Enum.Parse(typeof(AppType), settings["AppType"]);
+        AppConfig.scaccountData_0.PTID = settings["UserID"];
+        AppConfig.scaccountData_0.PTW = settings["Password"];
+        AppConfig.scaccountData_0.Configuration.OpenDataUrl = settings["OpenDataUrl"];
+        foreach (string pair in settings["LotteryMapping"].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            AppConfig.scaccountData_0.Configuration.LotteryMapping[pair.Split('=')[0]] = pair.Split('=')[1];
+        }
+        AppConfig.bool_15 = Convert.ToBoolean(settings["DownloadHistory"]);
+        LotteryType lotteryType = (LotteryType)Enum.Parse(typeof(LotteryType), settings["Lottery"]);
+        PTBase platform = typeof(AppConfig).GetFields().Select(t => t.GetValue(null)).OfType<PTBase>().First(t => t.PTName == settings["Platform"]);
+        AppConfig.dictionary_9[platform.PTName] = AppHelpers.smethod_300(lotteryType);
+        string hint = "";
+        platform.PTLoginStatus = platform.WebLoginMain(AppConfig.scaccountData_0.PTID, AppConfig.scaccountData_0.PTW, ref hint);
+        if (!platform.PTLoginStatus)
+        {
+            AppStatus.WarnMessage = hint;
+        }
+        ProgressGate progressGate = new ProgressGate();
+        MainForm = new FormMain(progressGate);
+        TaskRunner taskRunner = new TaskRunner(progressGate, lotteryType, platform, Convert.ToInt32(settings["RequiredCount"]), Convert.ToInt32(settings["MaxRecords"]));
+        MainForm.Shown += delegate
+        {
+            new Thread(delegate ()
+            {
+                while (!MainForm.IsDisposed)
+                {
+                    taskRunner.RefreshView();
+                    Thread.Sleep(AppInfo.OpenCodeInterval);
+                }
+            })
+            { IsBackground = true }.Start();
+        };
+        Application.Run(MainForm);
+    }
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// Raised by the main window once it has shown a list; from then on a poll that brings no new
+/// draw no longer counts as a success.
+/// </summary>
+public class ProgressGate
+{
+    public bool bool_0 = false;
+
+    public bool method_0()
+    {
+        return bool_0;
+    }
+}
