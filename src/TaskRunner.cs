@@ -429,10 +429,9 @@ internal class TaskRunner
             Platform.Token = AppHelpers.smethod_256(waander, "value=\"", "\"", waander.IndexOf("__RequestVerificationToken"));
             Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
             bool flag = true;
-            // Splitting on "}," yields one piece per issue; the loop stops one short of the end,
-            // so the piece after the last separator is never parsed.
+            // Splitting on "}," yields one piece per issue.
             string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
-            for (int i = 0; i < array.Length - 1; i++)
+            for (int i = 0; i < array.Length; i++)
             {
                 string text3 = array[i];
                 string text4 = AppHelpers.smethod_256(text3, "GameSerialNumber\":\"", "\"", 0);
@@ -517,7 +516,7 @@ internal class TaskRunner
             Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
             bool flag = true;
             string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
-            for (int i = 0; i < array.Length - 1; i++)
+            for (int i = 0; i < array.Length; i++)
             {
                 string text3 = array[i];
                 string text4 = AppHelpers.smethod_256(text3, "GameSerialNumber\":\"", "\"", 0);
@@ -612,7 +611,7 @@ internal class TaskRunner
             Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
             bool flag = true;
             string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
-            for (int i = 0; i < array.Length - 1; i++)
+            for (int i = 0; i < array.Length; i++)
             {
                 string waander2 = array[i];
                 string text3 = AppHelpers.smethod_256(waander2, "GameSerialNumber\":\"", "\"", 0);
