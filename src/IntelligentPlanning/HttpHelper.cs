@@ -33,10 +33,6 @@ namespace IntelligentPlanning
             request.Timeout = pTime;
             request.AllowAutoRedirect = pAllowRedirect;
             request.CookieContainer = cookieContainer;
-            if (pAjax)
-            {
-                request.Headers.Add("X-Requested-With", "XMLHttpRequest");
-            }
             if (pMethod == "POST")
             {
                 request.ContentType = pContentType != "" ? pContentType : pData.StartsWith("{") ? "application/json" : "application/x-www-form-urlencoded";
