@@ -13,18 +13,18 @@ namespace IntelligentPlanning
 
         public static HttpStatusCode GetResponse(ref string pResponseText, string pUrl, string pMethod, string pData, string pReferer, int pTime, string pEncoding, bool pAllowRedirect, bool pAjax, string pContentType)
         {
-            return Send(ref pResponseText, pUrl, pMethod, pData, pReferer, pTime, pEncoding, pAllowRedirect, pAjax, pContentType);
+            return Send(ref pResponseText, pUrl, pMethod, pData, pReferer, pTime, pEncoding, pAllowRedirect, pContentType);
         }
 
         public static HttpStatusCode GetResponse1(ref string pResponseText, string pUrl, string pMethod, string pData, string pReferer, int pTime, string pEncoding, bool pAllowRedirect, string pContentType, bool pAjax)
         {
-            return Send(ref pResponseText, pUrl, pMethod, pData, pReferer, pTime, pEncoding, pAllowRedirect, pAjax, pContentType);
+            return Send(ref pResponseText, pUrl, pMethod, pData, pReferer, pTime, pEncoding, pAllowRedirect, pContentType);
         }
 
         /// <summary>
         /// A status of 400 or above is thrown as WebException, as HttpWebRequest does.
         /// </summary>
-        private static HttpStatusCode Send(ref string pResponseText, string pUrl, string pMethod, string pData, string pReferer, int pTime, string pEncoding, bool pAllowRedirect, bool pAjax, string pContentType)
+        private static HttpStatusCode Send(ref string pResponseText, string pUrl, string pMethod, string pData, string pReferer, int pTime, string pEncoding, bool pAllowRedirect, string pContentType)
         {
             Encoding encoding = Encoding.GetEncoding(pEncoding);
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(pUrl);
