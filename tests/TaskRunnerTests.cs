@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Utility;
 using Xunit;
 using 奇亿挂机软件;
@@ -271,6 +272,29 @@ public class TaskRunnerTests
         Assert.Equal("重庆时时彩  -1  下期 1003  warn", Launcher.MainForm.LabelStatus.Text);
         Assert.True(progressGate.method_0());
         Launcher.MainForm.Dispose();
+    }
+
+    [Fact]
+    public void MainWindowShowsTheWarningWithinOnePollWhileNoRefreshSucceeds()
+    {
+        AppInfo.OpenCodeInterval = 100;
+        ProgressGate progressGate = new ProgressGate();
+        Launcher.MainForm = new FormMain(progressGate);
+        Assert.NotEqual(IntPtr.Zero, Launcher.MainForm.Handle);
+        using (TestServer server = new TestServer(r => "") { Status = 403 })
+        {
+            TaskRunner runner = new TaskRunner(progressGate, LotteryType.CQSSC, Fresh(ref AppConfig.gdyl_0), 20, 100);
+            Assert.False(runner.RefreshView());
+        }
+        DateTime poll = DateTime.Now.AddMilliseconds(AppInfo.OpenCodeInterval * 3);
+        while (Launcher.MainForm.LabelStatus.Text == "" && DateTime.Now < poll)
+        {
+            Application.DoEvents();
+        }
+        Assert.Equal("平台开奖返回403，请联系平台客服确认。", Launcher.MainForm.LabelStatus.Text);
+        Assert.False(progressGate.method_0());
+        Launcher.MainForm.Dispose();
+        AppInfo.OpenCodeInterval = 8000;
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 /*
  * The main window: the draw history newest first, under one line with the lottery's name, the
- * count it is handed, the next issue and the warning.
+ * count it is handed, the next issue and the warning. A timer shows the warning every
+ * AppInfo.OpenCodeInterval, so that it is seen while no refresh succeeds.
  */
 using IntelligentPlanning;
 using System.Collections.Generic;
@@ -12,6 +13,11 @@ namespace 奇亿挂机软件
     public class FormMain : Form
     {
         private ProgressGate progressGate;
+
+        /// <summary>
+        /// The status line's part before the warning, as the last list shown left it.
+        /// </summary>
+        private string listLine = "";
 
         public Label LabelStatus = new Label { Dock = DockStyle.Top, Height = 24 };
 
@@ -25,13 +31,17 @@ namespace 奇亿挂机软件
             Controls.Add(ListHistory);
             Controls.Add(LabelStatus);
             AppConfig.refreshListDelegate_0 = RefreshList;
+            Timer warnTimer = new Timer { Interval = AppInfo.OpenCodeInterval, Enabled = true };
+            warnTimer.Tick += delegate { LabelStatus.Text = listLine + AppStatus.WarnMessage; };
+            Disposed += delegate { warnTimer.Dispose(); };
         }
 
         private void RefreshList(List<string> pList, LotteryType pType, int pCount)
         {
             ListHistory.Items.Clear();
             ListHistory.Items.AddRange(pList.ToArray());
-            LabelStatus.Text = string.Format("{0}  {1}  下期 {2}  {3}", AppHelpers.smethod_299(pType), pCount, AppHelpers.NextExpect, AppStatus.WarnMessage);
+            listLine = string.Format("{0}  {1}  下期 {2}  ", AppHelpers.smethod_299(pType), pCount, AppHelpers.NextExpect);
+            LabelStatus.Text = listLine + AppStatus.WarnMessage;
             progressGate.bool_0 = true;
         }
     }
