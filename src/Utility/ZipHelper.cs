@@ -15,7 +15,7 @@ namespace Utility
         /// </summary>
         public static string Encoder(string str)
         {
-            byte[] bt = Encoding.Default.GetBytes(str);
+            byte[] bt = Encoding.UTF8.GetBytes(str);
             using (MemoryStream ms = new MemoryStream(bt))
             {
                 using (MemoryStream encodedStream = new MemoryStream())
