@@ -121,8 +121,10 @@ internal class TaskRunner
                 }
                 else
                 {
-                    // With no file yet, an empty one is created and CachedCount stays -1.
-                    System.IO.File.Create(Context.FilePath);
+                    // With no file yet, an empty one is created and CachedCount starts at 0, as
+                    // it would from that empty file.
+                    System.IO.File.Create(Context.FilePath).Dispose();
+                    CachedCount = 0;
                 }
             }
             else
@@ -259,13 +261,13 @@ internal class TaskRunner
                     {
                         System.Threading.Thread.Sleep(1000);
                     }
-                    // Afterwards the bulk flag is cleared, bool_16 set, paging reset to 1 and 2000
-                    // and Records emptied before the regular fetch runs.
+                    // Afterwards the bulk flag is cleared, bool_16 set and paging reset to 1 and
+                    // 2000; the downloaded lines stay in Records and NewRecords for the regular
+                    // fetch and the save.
                     AppConfig.bool_15 = false;
                     AppConfig.bool_16 = true;
                     DownLoadCount = 1;
                     DownLoadTotal = 2000;
-                    Records.Clear();
                 }
                 if (FetchFbaoResults(tLotteryID))
                 {
@@ -346,8 +348,8 @@ internal class TaskRunner
             }
 
             var data = JsonConvert.DeserializeObject<OpenCode>(waander);
-            // Paging advances from the server's own counters: current 3 of total 5 sets
-            // DownLoadCount to 4 and returns true; current 4 sets it to 5, equal to the total, so
+            // Paging advances from the server's own counters: current 4 of total 5 sets
+            // DownLoadCount to 5 and returns true; current 5 sets it to 6, past the total, so
             // the loop stops.
             DownLoadCount = data.current + 1;
             DownLoadTotal = data.total;
@@ -365,9 +367,11 @@ internal class TaskRunner
                 else
                 {
                     Records.Add(num3);
+                    NewRecords.Add(num3);
+                    CachedCount++;
                 }
             }
-            if (DownLoadCount == DownLoadTotal)
+            if (DownLoadCount > DownLoadTotal)
             {
                 flag = false;
             }
@@ -1105,9 +1109,9 @@ internal class TaskRunner
     }
 
     /// <summary>
-    /// The only place that merges a batch: each key goes to both Records and NewRecords, and
-    /// CachedCount grows by one per key. Nothing is added unless addData is true and a batch is
-    /// given.
+    /// Merges a fetched batch (GetOpenData adds bulk pages the same way): each key goes to both
+    /// Records and NewRecords, and CachedCount grows by one per key. Nothing is added unless
+    /// addData is true and a batch is given.
     /// </summary>
     private void AppendNewRecords(bool addData, Dictionary<string, string> pAddData = null)
     {

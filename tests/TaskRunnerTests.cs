@@ -373,18 +373,22 @@ public class TaskRunnerTests
     }
 
     [Fact]
-    public void BulkDownloadPagesTheOpenCodeServiceUntilItsTotal()
+    public void BulkDownloadPagesTheOpenCodeServiceUntilItsTotalAndKeepsTheDraws()
     {
+        AppConfig.appType_0 = AppType.OpenData;
         AppConfig.scaccountData_0.Configuration.LotteryMapping["CQSSC"] = "ssc";
         AppConfig.bool_15 = true;
         using (TestServer server = new TestServer(r => !r.Contains("/api/opencode/") ? Fbao("1021", Draws("", 1020, 20, "1,2,3,4,5"))
-            : r.Contains("/ssc/") ? ZipHelper.Encoder(JsonConvert.SerializeObject(new { total = 3, current = r[r.Length - 2] - '0', Data = new[] { new { issue = "1", code = "1,2,3,4,5" } } }))
+            : r.Contains("/ssc/") ? ZipHelper.Encoder(JsonConvert.SerializeObject(new { total = 3, current = r[r.Length - 2] - '0', Data = new[] { new { issue = (1021 - (r[r.Length - 2] - '0')).ToString(), code = "1,2,3,4,5" } } }))
             : ZipHelper.Encoder("-1")))
         {
             TaskRunner runner = Runner(Fresh(ref AppConfig.fbao_0), LotteryType.CQSSC);
             Assert.True(runner.FetchAndStore());
-            Assert.Equal(new[] { "GET /api/opencode/ssc/2000/1 ", "GET /api/opencode/ssc/3/2 " }, server.Requests.Take(2));
-            Assert.Equal("POST /pt/opencode/0", server.Requests[2].Substring(0, 19));
+            Assert.Equal(new[] { "GET /api/opencode/ssc/2000/1 ", "GET /api/opencode/ssc/3/2 ", "GET /api/opencode/ssc/3/3 " }, server.Requests.Take(3));
+            Assert.Equal("POST /pt/opencode/0", server.Requests[3].Substring(0, 19));
+            Assert.Equal(new[] { "1020\t12345", "1019\t12345", "1018\t12345" }, runner.Records);
+            Assert.Equal(3, ResultStore.smethod_10("CQSSC"));
+            Assert.Equal(3, runner.CachedCount);
             Assert.False(AppConfig.bool_15);
             Assert.True(AppConfig.bool_16);
             Assert.False(AppConfig.bool_7);
