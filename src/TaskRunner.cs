@@ -843,7 +843,7 @@ internal class TaskRunner
                     flag = false;
                     break;
                 }
-                if (!dictionary.ContainsKey(item2.issue))
+                if (!dictionary.ContainsKey(text2))
                 {
                     dictionary[text2] = string.Empty;
                     Context.SavedCount++;
@@ -957,7 +957,7 @@ internal class TaskRunner
                     flag = false;
                     break;
                 }
-                if (!dictionary.ContainsKey(item.cycle_value))
+                if (!dictionary.ContainsKey(text8))
                 {
                     dictionary[text8] = string.Empty;
                     Context.SavedCount++;
@@ -1057,7 +1057,7 @@ internal class TaskRunner
                         flag = false;
                         break;
                     }
-                    if (!dictionary.ContainsKey(oldIssue.SerialNumber))
+                    if (!dictionary.ContainsKey(text5))
                     {
                         dictionary[text5] = string.Empty;
                         Context.SavedCount++;
