@@ -131,7 +131,7 @@ namespace IntelligentPlanning
                                 decimal realPrize = decimal.Parse(Prize) / 2000M * pl * discount;
                                 realPrize = decimal.Round(realPrize, 4);
                                 PrizeStorage.Add(key, realPrize.ToString("0.000"));
-                                return realPrize.ToString();
+                                return realPrize.ToString("0.000");
                             }
                         }
                     }
@@ -306,7 +306,7 @@ namespace IntelligentPlanning
 
                             else if (AppStatus.BalanceType.Equals("11"))
                             {
-                                unit = Math.Round(1M / AppStatus.CurrencyExchangeRate["11"], 9);
+                                unit = Math.Round(unit / AppStatus.CurrencyExchangeRate["11"], 9);
                                 if (AppStatus.SettleCurrencyType.Equals("15"))
                                 {
                                     unit *= AppStatus.CurrencyExchangeRate["15"];
