@@ -28,32 +28,32 @@ public static class AppHelpers
     /// <summary>
     /// The data directory beside the program, with its trailing separator.
     /// </summary>
-    public static string smethod_59()
+    public static string GetDataDirectory()
     {
         return AppDomain.CurrentDomain.BaseDirectory + "Data" + Path.DirectorySeparatorChar;
     }
 
-    public static string smethod_299(LotteryType pType)
+    public static string GetLotteryName(LotteryType pType)
     {
         return LotteryNames[pType];
     }
 
-    public static string smethod_300(LotteryType pType)
+    public static string GetLotteryCode(LotteryType pType)
     {
         return pType.ToString();
     }
 
-    public static List<string> smethod_41(string pPath)
+    public static List<string> ReadLines(string pPath)
     {
         return File.ReadAllLines(pPath).Where(t => t != "").ToList();
     }
 
-    public static void smethod_47(string pPath, List<string> pLines)
+    public static void WriteLines(string pPath, List<string> pLines)
     {
         File.WriteAllLines(pPath, pLines);
     }
 
-    public static List<string> smethod_70(List<string> pList)
+    public static List<string> CopyLines(List<string> pList)
     {
         return new List<string>(pList);
     }
@@ -61,7 +61,7 @@ public static class AppHelpers
     /// <summary>
     /// The text between pStart and the next pEnd, searching from pFrom; "" when either is missing.
     /// </summary>
-    public static string smethod_256(string pText, string pStart, string pEnd, int pFrom)
+    public static string GetTextBetween(string pText, string pStart, string pEnd, int pFrom)
     {
         int start = pText.IndexOf(pStart, pFrom, StringComparison.Ordinal);
         if (start < 0)
@@ -73,7 +73,7 @@ public static class AppHelpers
         return end < 0 ? "" : pText.Substring(start, end - start);
     }
 
-    public static Dictionary<string, string> smethod_319(List<string> pList)
+    public static Dictionary<string, string> ToLineDictionary(List<string> pList)
     {
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
         foreach (string item in pList)
@@ -83,7 +83,7 @@ public static class AppHelpers
         return dictionary;
     }
 
-    public static List<string> smethod_187(Dictionary<string, string> pDictionary)
+    public static List<string> GetKeys(Dictionary<string, string> pDictionary)
     {
         return pDictionary.Keys.ToList();
     }
@@ -91,7 +91,7 @@ public static class AppHelpers
     /// <summary>
     /// The issue after pExpect: its trailing number plus one, width kept ("059" → "060").
     /// </summary>
-    public static string smethod_285(string pExpect, string pCode)
+    public static string GetNextExpect(string pExpect, string pCode)
     {
         Match match = Regex.Match(pExpect, @"\d+$");
         if (!match.Success)
@@ -105,12 +105,12 @@ public static class AppHelpers
     /// <summary>
     /// The app's form of a platform issue number.
     /// </summary>
-    public static string smethod_301(string pExpect, LotteryType pType)
+    public static string FormatExpect(string pExpect, LotteryType pType)
     {
         return pExpect.Replace("-", "");
     }
 
-    public static string smethod_80(string pCode)
+    public static string TrimCode(string pCode)
     {
         return pCode.Trim();
     }
@@ -118,7 +118,7 @@ public static class AppHelpers
     /// <summary>
     /// Drops the separators.
     /// </summary>
-    public static string smethod_306(string pCode, LotteryType pType)
+    public static string RemoveSeparators(string pCode, LotteryType pType)
     {
         return pCode.Replace(",", "").Replace(" ", "");
     }
@@ -126,7 +126,7 @@ public static class AppHelpers
     /// <summary>
     /// 11选5: "0102030405" → "01,02,03,04,05".
     /// </summary>
-    public static string smethod_311(string pCode)
+    public static string Format11X5Code(string pCode)
     {
         List<string> list = new List<string>();
         for (int i = 0; i + 2 <= pCode.Length; i += 2)
@@ -139,17 +139,17 @@ public static class AppHelpers
     /// <summary>
     /// PK10: ten two-digit numbers with no separator.
     /// </summary>
-    public static string smethod_313(string pCode)
+    public static string FormatPK10Code(string pCode)
     {
         return pCode.Replace(",", "");
     }
 
-    public static bool smethod_182(string pCode)
+    public static bool IsAllDigits(string pCode)
     {
         return pCode.All(t => t >= '0' && t <= '9');
     }
 
-    public static LotteryGroup smethod_321(string pName, string pCode)
+    public static LotteryGroup GetLotteryGroup(string pName, string pCode)
     {
         if (pName.Contains("11选5"))
         {
@@ -169,17 +169,12 @@ public static class AppHelpers
     /// <summary>
     /// The open-code service encodes every body with Utility.ZipHelper.
     /// </summary>
-    public static string smethod_201(string pText, string pKey)
+    public static string DecodeOpenData(string pText, string pKey)
     {
         return ZipHelper.Decoder(pText);
     }
 
-    public static string smethod_220(string pText)
-    {
-        return pText;
-    }
-
-    public static string smethod_288(string pCaption)
+    public static string GetFormCaption(string pCaption)
     {
         return string.Format("{0} - {1} {2}", pCaption, AppInfo.AppName, AppInfo.AppVer);
     }

@@ -31,7 +31,7 @@ public static class Launcher
         AppConfig.bool_15 = Convert.ToBoolean(settings["DownloadHistory"]);
         LotteryType lotteryType = (LotteryType)Enum.Parse(typeof(LotteryType), settings["Lottery"]);
         PTBase platform = typeof(AppConfig).GetFields().Select(t => t.GetValue(null)).OfType<PTBase>().First(t => t.PTName == settings["Platform"]);
-        AppConfig.dictionary_9[platform.PTName] = AppHelpers.smethod_300(lotteryType);
+        AppConfig.dictionary_9[platform.PTName] = AppHelpers.GetLotteryCode(lotteryType);
         string hint = "";
         platform.PTLoginStatus = platform.WebLoginMain(AppConfig.scaccountData_0.PTID, AppConfig.scaccountData_0.PTW, ref hint);
         if (!platform.PTLoginStatus)

@@ -10,18 +10,18 @@ public static class ResultStore
 {
     private static string GetPath(string pCode)
     {
-        return AppHelpers.smethod_59() + pCode + ".store";
+        return AppHelpers.GetDataDirectory() + pCode + ".store";
     }
 
     /// <summary>
     /// Line count, -1 when there is no store yet.
     /// </summary>
-    public static int smethod_10(string pCode)
+    public static int GetCount(string pCode)
     {
-        return File.Exists(GetPath(pCode)) ? AppHelpers.smethod_41(GetPath(pCode)).Count : -1;
+        return File.Exists(GetPath(pCode)) ? AppHelpers.ReadLines(GetPath(pCode)).Count : -1;
     }
 
-    public static void smethod_7(List<string> pLines, string pCode)
+    public static void Append(List<string> pLines, string pCode)
     {
         File.AppendAllLines(GetPath(pCode), pLines);
     }
@@ -29,14 +29,14 @@ public static class ResultStore
     /// <summary>
     /// The newest pCount lines, newest first.
     /// </summary>
-    public static List<string> smethod_9(string pCode, int pCount)
+    public static List<string> GetLatest(string pCode, int pCount)
     {
-        List<string> lines = AppHelpers.smethod_41(GetPath(pCode));
+        List<string> lines = AppHelpers.ReadLines(GetPath(pCode));
         lines.Reverse();
         return lines.Take(pCount).ToList();
     }
 
-    public static void smethod_11(string pCode)
+    public static void Clear(string pCode)
     {
         File.WriteAllText(GetPath(pCode), "");
     }

@@ -93,12 +93,12 @@ internal class TaskRunner
 
     public void LoadRecords()
     {
-        Context.DataDirectory = AppHelpers.smethod_59();
-        Context.LotteryCode = AppHelpers.smethod_300(LotteryKind);
-        // The path is plain concatenation, so smethod_59 has to return the directory with its
+        Context.DataDirectory = AppHelpers.GetDataDirectory();
+        Context.LotteryCode = AppHelpers.GetLotteryCode(LotteryKind);
+        // The path is plain concatenation, so GetDataDirectory has to return the directory with its
         // trailing separator; a code of "PK10" gives DataDirectory + "PK10.txt".
         Context.FilePath = Context.DataDirectory + Context.LotteryCode + ".txt";
-        Context.LotteryName = AppHelpers.smethod_299(LotteryKind);
+        Context.LotteryName = AppHelpers.GetLotteryName(LotteryKind);
         if (!System.IO.Directory.Exists(Context.DataDirectory))
         {
             System.IO.Directory.CreateDirectory(Context.DataDirectory);
@@ -107,16 +107,16 @@ internal class TaskRunner
         // modes the text file is read here and rewritten by FetchAndStore.
         if (AppConfig.appType_0 == AppType.OpenData)
         {
-            CachedCount = ResultStore.smethod_10(Context.LotteryCode);
-            // A -1 from smethod_10 is handled as an empty store: an existing file is sorted and
+            CachedCount = ResultStore.GetCount(Context.LotteryCode);
+            // A -1 from GetCount is handled as an empty store: an existing file is sorted and
             // copied into the store once, and CachedCount becomes its line count.
             if (CachedCount == -1)
             {
                 if (System.IO.File.Exists(Context.FilePath))
                 {
-                    Records = AppHelpers.smethod_41(Context.FilePath);
+                    Records = AppHelpers.ReadLines(Context.FilePath);
                     Records.Sort();
-                    ResultStore.smethod_7(Records, Context.LotteryCode);
+                    ResultStore.Append(Records, Context.LotteryCode);
                     CachedCount = Records.Count;
                 }
                 else
@@ -129,14 +129,14 @@ internal class TaskRunner
             }
             else
             {
-                // The store already has data, so Records is filled from it with smethod_9 instead
+                // The store already has data, so Records is filled from it with GetLatest instead
                 // of from the file.
-                Records = ResultStore.smethod_9(Context.LotteryCode, 10);
+                Records = ResultStore.GetLatest(Context.LotteryCode, 10);
             }
         }
         else if (System.IO.File.Exists(Context.FilePath))
         {
-            Records = AppHelpers.smethod_41(Context.FilePath);
+            Records = AppHelpers.ReadLines(Context.FilePath);
         }
     }
 
@@ -185,19 +185,19 @@ internal class TaskRunner
                 if (AppConfig.appType_0 == AppType.OpenData)
                 {
                     // Only the new lines are appended to the store, in ascending order, and
-                    // Records is then reloaded from it with smethod_9.
+                    // Records is then reloaded from it with GetLatest.
                     if (NewRecords.Count > 0)
                     {
                         NewRecords.Sort();
-                        ResultStore.smethod_7(NewRecords, Context.LotteryCode);
-                        Records = ResultStore.smethod_9(Context.LotteryCode, 10);
+                        ResultStore.Append(NewRecords, Context.LotteryCode);
+                        Records = ResultStore.GetLatest(Context.LotteryCode, 10);
                     }
                 }
                 else
                 {
                     // Outside OpenData mode the whole trimmed list is written back to the file on
                     // every successful fetch.
-                    AppHelpers.smethod_47(Context.FilePath, Records);
+                    AppHelpers.WriteLines(Context.FilePath, Records);
                 }
                 return true;
             }
@@ -216,10 +216,10 @@ internal class TaskRunner
     public bool FetchNewRecords()
     {
         // Lines queued in list_11 take priority over any network call: Records is replaced by
-        // smethod_70's result, the queue is emptied and bool_17 is raised.
+        // CopyLines's result, the queue is emptied and bool_17 is raised.
         if (AppConfig.list_11.Count > 0)
         {
-            Records = AppHelpers.smethod_70(AppConfig.list_11);
+            Records = AppHelpers.CopyLines(AppConfig.list_11);
             AppConfig.list_11.Clear();
             AppConfig.bool_17 = true;
             return true;
@@ -315,7 +315,6 @@ internal class TaskRunner
         bool flag = false;
         try
         {
-            string response = AppHelpers.smethod_220("");
             string webDName = Context.LotteryCode;
             string uri = string.Empty;
             string value = string.Empty;
@@ -331,11 +330,11 @@ internal class TaskRunner
             }
             HttpHelper.GetResponse(ref waander, uri, "GET", string.Empty, openDataUrl, num, "UTF-8", true, false, "");
             // Without a mapping for this lottery code, uri and value stay empty and the response
-            // is used without smethod_201.
+            // is used without DecodeOpenData.
             if (!string.IsNullOrEmpty(value))
             {
                 string paramString = "FASHAO";
-                waander = AppHelpers.smethod_201(waander, paramString);
+                waander = AppHelpers.DecodeOpenData(waander, paramString);
             }
             // An empty answer or "-1" ends paging; "-1" additionally raises bool_7.
             if (waander == "" || waander == "-1")
@@ -412,7 +411,7 @@ internal class TaskRunner
             string indexCode = Platform.GetIndexCode(LotteryKind);
             string indexLine = Platform.GetIndexLine();
             HttpHelper.GetResponse(ref waander, indexCode, "GET", string.Empty, indexLine, 10000, "UTF-8", true, false, "");
-            string text = AppHelpers.smethod_256(waander, "\"OldIssues\":", "}]", 0);
+            string text = AppHelpers.GetTextBetween(waander, "\"OldIssues\":", "}]", 0);
             int retryCount = GetRetryCount();
             // A missing body, a missing history section or CheckBreakConnect counts as a dropped
             // session; relogin is attempted only when ShouldRelogin agrees, and the call returns
@@ -426,27 +425,27 @@ internal class TaskRunner
                 return false;
             }
             Platform.int_0 = 0;
-            Platform.Expect = AppHelpers.smethod_256(waander, "GameSerialNumber\":\"", "\"", 0);
+            Platform.Expect = AppHelpers.GetTextBetween(waander, "GameSerialNumber\":\"", "\"", 0);
             // Expect is taken from the first GameSerialNumber in the response and passed through
-            // smethod_301, the same step applied to each issue below.
-            Platform.Expect = AppHelpers.smethod_301(Platform.Expect, LotteryKind);
-            Platform.Token = AppHelpers.smethod_256(waander, "value=\"", "\"", waander.IndexOf("__RequestVerificationToken"));
-            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            // FormatExpect, the same step applied to each issue below.
+            Platform.Expect = AppHelpers.FormatExpect(Platform.Expect, LotteryKind);
+            Platform.Token = AppHelpers.GetTextBetween(waander, "value=\"", "\"", waander.IndexOf("__RequestVerificationToken"));
+            Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
             // Splitting on "}," yields one piece per issue.
             string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
             for (int i = 0; i < array.Length; i++)
             {
                 string text3 = array[i];
-                string text4 = AppHelpers.smethod_256(text3, "GameSerialNumber\":\"", "\"", 0);
-                text4 = AppHelpers.smethod_301(text4, LotteryKind);
-                string text5 = AppHelpers.smethod_80(AppHelpers.smethod_256(text3, "GameWinningNumber\":\"", "\"", 0));
-                text5 = AppHelpers.smethod_306(text5, LotteryKind);
+                string text4 = AppHelpers.GetTextBetween(text3, "GameSerialNumber\":\"", "\"", 0);
+                text4 = AppHelpers.FormatExpect(text4, LotteryKind);
+                string text5 = AppHelpers.TrimCode(AppHelpers.GetTextBetween(text3, "GameWinningNumber\":\"", "\"", 0));
+                text5 = AppHelpers.RemoveSeparators(text5, LotteryKind);
                 // Racing-style lotteries, matched by name, get their code reshaped with
-                // smethod_313 before validation.
+                // FormatPK10Code before validation.
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("赛车") || Context.LotteryName.Contains("游泳") || Context.LotteryName.Contains("快艇"))
                 {
-                    text5 = AppHelpers.smethod_313(text5);
+                    text5 = AppHelpers.FormatPK10Code(text5);
                 }
                 if (IsValidOpenCode(text5))
                 {
@@ -501,39 +500,39 @@ internal class TaskRunner
             string lotteryLine = Platform.GetLotteryLine(LotteryKind, false);
             string postdata = string.Format("lotteryGameId={0}", lotteryId);
             HttpHelper.GetResponse(ref waander, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
-            string text = AppHelpers.smethod_256(waander, "\"OldIssues\":[", "]", 0);
+            string text = AppHelpers.GetTextBetween(waander, "\"OldIssues\":[", "]", 0);
             if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
             {
                 Platform.AgainLoginMain(LotteryKind, waander, 10, false);
                 return false;
             }
             Platform.int_0 = 0;
-            Platform.Expect = AppHelpers.smethod_256(waander, "GameSerialNumber\":\"", "\"", 0);
-            Platform.Expect = AppHelpers.smethod_301(Platform.Expect, LotteryKind);
+            Platform.Expect = AppHelpers.GetTextBetween(waander, "GameSerialNumber\":\"", "\"", 0);
+            Platform.Expect = AppHelpers.FormatExpect(Platform.Expect, LotteryKind);
             // Prize is derived once from UserReturnPoint: a value of 5 gives 1800 + 5 × 2 × 10 =
             // 1900. A non-numeric value throws inside the try, so that poll returns false.
             if (Platform.Prize == "")
             {
-                string s = AppHelpers.smethod_256(waander, "\"UserReturnPoint\":", ",", 0);
+                string s = AppHelpers.GetTextBetween(waander, "\"UserReturnPoint\":", ",", 0);
                 Platform.Prize = (1800.0 + Convert.ToDouble(s) * 2.0 * 10.0).ToString();
             }
-            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
             string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
             for (int i = 0; i < array.Length; i++)
             {
                 string text3 = array[i];
-                string text4 = AppHelpers.smethod_256(text3, "GameSerialNumber\":\"", "\"", 0);
-                text4 = AppHelpers.smethod_301(text4, LotteryKind);
-                string text5 = AppHelpers.smethod_80(AppHelpers.smethod_256(text3, "GameWinningNumber\":\"", "\"", 0));
-                text5 = AppHelpers.smethod_306(text5, LotteryKind);
+                string text4 = AppHelpers.GetTextBetween(text3, "GameSerialNumber\":\"", "\"", 0);
+                text4 = AppHelpers.FormatExpect(text4, LotteryKind);
+                string text5 = AppHelpers.TrimCode(AppHelpers.GetTextBetween(text3, "GameWinningNumber\":\"", "\"", 0));
+                text5 = AppHelpers.RemoveSeparators(text5, LotteryKind);
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
                 {
-                    text5 = AppHelpers.smethod_313(text5);
+                    text5 = AppHelpers.FormatPK10Code(text5);
                 }
                 else if (Context.LotteryName.Contains("11选5"))
                 {
-                    text5 = AppHelpers.smethod_311(text5);
+                    text5 = AppHelpers.Format11X5Code(text5);
                 }
                 if (IsValidOpenCode(text5))
                 {
@@ -582,7 +581,7 @@ internal class TaskRunner
 
     /// <summary>
     /// Gdyl fetch, like FetchLgzxResults but with 1850 as the Prize base, issue numbers used as
-    /// received without smethod_301, and the next issue tracked from the parsed JSON model.
+    /// received without FormatExpect, and the next issue tracked from the parsed JSON model.
     /// </summary>
     private bool FetchGdylResults(int lotteryId)
     {
@@ -597,7 +596,7 @@ internal class TaskRunner
             string lotteryLine = Platform.GetLotteryLine(LotteryKind, false);
             string postdata = string.Format("lotteryGameId={0}", lotteryId);
             HttpHelper.GetResponse(ref waander, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
-            string text = AppHelpers.smethod_256(waander, "\"OldIssues\":[", "]", 0);
+            string text = AppHelpers.GetTextBetween(waander, "\"OldIssues\":[", "]", 0);
             if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
             {
                 Platform.AgainLoginMain(LotteryKind, waander, 10, false);
@@ -606,28 +605,28 @@ internal class TaskRunner
             Platform.int_0 = 0;
             if (Platform.Prize == "")
             {
-                string s = AppHelpers.smethod_256(waander, "\"UserReturnPoint\":", ",", 0);
+                string s = AppHelpers.GetTextBetween(waander, "\"UserReturnPoint\":", ",", 0);
                 Platform.Prize = (1850.0 + Convert.ToDouble(s) * 2.0 * 10.0).ToString();
             }
             // The same reply is read twice: as text for the history and as GdylOpenCode for the
             // next-issue logic below.
             GdylOpenCode gdylOpenCode = JsonConvert.DeserializeObject<GdylOpenCode>(waander);
-            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
             string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
             for (int i = 0; i < array.Length; i++)
             {
                 string waander2 = array[i];
-                string text3 = AppHelpers.smethod_256(waander2, "GameSerialNumber\":\"", "\"", 0);
-                string text4 = AppHelpers.smethod_80(AppHelpers.smethod_256(waander2, "GameWinningNumber\":\"", "\"", 0));
-                text4 = AppHelpers.smethod_306(text4, LotteryKind);
+                string text3 = AppHelpers.GetTextBetween(waander2, "GameSerialNumber\":\"", "\"", 0);
+                string text4 = AppHelpers.TrimCode(AppHelpers.GetTextBetween(waander2, "GameWinningNumber\":\"", "\"", 0));
+                text4 = AppHelpers.RemoveSeparators(text4, LotteryKind);
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
                 {
-                    text4 = AppHelpers.smethod_313(text4);
+                    text4 = AppHelpers.FormatPK10Code(text4);
                 }
                 else if (Context.LotteryName.Contains("11选5"))
                 {
-                    text4 = AppHelpers.smethod_311(text4);
+                    text4 = AppHelpers.Format11X5Code(text4);
                 }
                 if (IsValidOpenCode(text4))
                 {
@@ -709,7 +708,7 @@ internal class TaskRunner
             // id 5 becomes {"data":5} after the replacements.
             string postdata = string.Format("(\"data\":{0})", lotteryId).Replace("(", "{").Replace(")", "}");
             HttpHelper.GetResponse1(ref waander, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
-            string text = AppHelpers.smethod_256(waander, "\"data\":[{", "}]", 0);
+            string text = AppHelpers.GetTextBetween(waander, "\"data\":[{", "}]", 0);
             int retryCount = GetRetryCount();
             if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
             {
@@ -720,26 +719,26 @@ internal class TaskRunner
                 return false;
             }
             Platform.int_0 = 0;
-            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
             // Entries here are split on "},{" and every piece is parsed, including the last.
             string[] array = Microsoft.VisualBasic.Strings.Split(text, "},{", -1, Microsoft.VisualBasic.CompareMethod.Binary);
             for (int i = 0; i < array.Length; i++)
             {
                 string text3 = array[i];
-                string text4 = AppHelpers.smethod_256(text3, "\"n\":\"", "\"", 0);
-                // The issue goes through GetAppExpect and then smethod_301; smethod_306 is skipped
+                string text4 = AppHelpers.GetTextBetween(text3, "\"n\":\"", "\"", 0);
+                // The issue goes through GetAppExpect and then FormatExpect; RemoveSeparators is skipped
                 // for 11选5 codes.
                 text4 = Platform.GetAppExpect(LotteryKind, text4, false);
-                text4 = AppHelpers.smethod_301(text4, LotteryKind);
-                string text5 = AppHelpers.smethod_256(text3, "\"o\":\"", "\"", 0);
+                text4 = AppHelpers.FormatExpect(text4, LotteryKind);
+                string text5 = AppHelpers.GetTextBetween(text3, "\"o\":\"", "\"", 0);
                 if (!Context.LotteryName.Contains("11选5"))
                 {
-                    text5 = AppHelpers.smethod_306(text5, LotteryKind);
+                    text5 = AppHelpers.RemoveSeparators(text5, LotteryKind);
                 }
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
                 {
-                    text5 = AppHelpers.smethod_313(text5);
+                    text5 = AppHelpers.FormatPK10Code(text5);
                 }
                 if (IsValidOpenCode(text5))
                 {
@@ -816,7 +815,7 @@ internal class TaskRunner
             // stops at the newest known line.
             var list = JsonConvert.DeserializeObject<List<OpenCodeData>>(resp).OrderByDescending(t => t.issue);
             Platform.int_0 = 0;
-            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
             foreach (var item2 in list)
             {
@@ -901,7 +900,7 @@ internal class TaskRunner
             postdata = string.Format(text, Platform.GetBetsLotteryID(LotteryKind), num);
             postdata = Platform.ReplacePostdataChar(postdata).Replace("[", "(").Replace("]", ")");
             HttpHelper.GetResponse1(ref waander, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
-            string text2 = AppHelpers.smethod_256(waander, "\"lottery_result_history\":[{", "}]", 0);
+            string text2 = AppHelpers.GetTextBetween(waander, "\"lottery_result_history\":[{", "}]", 0);
             // Platform.bool_0 also forces a relogin, here with 3.
             if (waander == "" || text2 == "" || Platform.CheckBreakConnect(waander) || Platform.bool_0)
             {
@@ -911,7 +910,7 @@ internal class TaskRunner
             Platform.int_0 = 0;
             FbaoOpenCode fbaoOpenCode = JsonConvert.DeserializeObject<FbaoOpenCode>(waander);
             string text3 = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_value;
-            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
             foreach (lottery_result_history item in fbaoOpenCode.data.LotteryGame.lottery_result_history)
             {
@@ -1025,7 +1024,7 @@ internal class TaskRunner
             string lotteryLine = Platform.GetLotteryLine(LotteryKind, false);
             string postdata = "{\"OldIssueLength\":20}";
             HttpHelper.GetResponse(ref resp, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
-            string text = AppHelpers.smethod_256(resp, "\"OldIssues\":[", "]", 0);
+            string text = AppHelpers.GetTextBetween(resp, "\"OldIssues\":[", "]", 0);
             if (resp == "" || text == "" || Platform.CheckBreakConnect(resp))
             {
                 Platform.AgainLoginMain(LotteryKind, resp, 10, false);
@@ -1033,7 +1032,7 @@ internal class TaskRunner
             }
             Platform.int_0 = 0;
             XhuiOpenCode xhuiOpenCode = JsonConvert.DeserializeObject<XhuiOpenCode>(resp);
-            Dictionary<string, string> knownRecords = AppHelpers.smethod_319(Records);
+            Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
             foreach (OldIssue oldIssue in xhuiOpenCode.OldIssues)
             {
@@ -1137,8 +1136,8 @@ internal class TaskRunner
 
     /// <summary>
     /// Decides whether a batch that never met a known line replaces the history. With RequiredCount
-    /// 20, a batch of 20 or more clears Records, the store (smethod_11) and CachedCount and sets
-    /// addData. A single-line batch also resets when its issue differs from smethod_285 of the
+    /// 20, a batch of 20 or more clears Records, the store and CachedCount and sets
+    /// addData. A single-line batch also resets when its issue differs from GetNextExpect of the
     /// newest stored issue, and is simply accepted when they match. Otherwise it returns false and
     /// addData stays as it was, so a batch of 5 is dropped.
     /// </summary>
@@ -1150,10 +1149,10 @@ internal class TaskRunner
             bool flag3 = false;
             if (pAddData.Count == 1)
             {
-                List<string> list = AppHelpers.smethod_187(pAddData);
+                List<string> list = AppHelpers.GetKeys(pAddData);
                 string text = list[0].Split('\t')[0];
                 string text2 = GetLatestSerial();
-                if (AppHelpers.smethod_285(text2, "") != text)
+                if (AppHelpers.GetNextExpect(text2, "") != text)
                 {
                     flag3 = true;
                 }
@@ -1165,7 +1164,7 @@ internal class TaskRunner
             if (flag2 || flag3)
             {
                 Records.Clear();
-                ResultStore.smethod_11(Context.LotteryCode);
+                ResultStore.Clear(Context.LotteryCode);
                 CachedCount = 0;
                 addData = true;
                 return true;
@@ -1175,16 +1174,16 @@ internal class TaskRunner
     }
 
     /// <summary>
-    /// Only length is checked, except that GPSSC also needs smethod_182; a group not listed rejects
+    /// Only length is checked, except that GPSSC also needs IsAllDigits; a group not listed rejects
     /// every code, so the validating fetchers then save nothing.
     /// </summary>
     private bool IsValidOpenCode(string openCode)
     {
         int length = openCode.Length;
-        switch (AppHelpers.smethod_321(Context.LotteryName, Context.LotteryCode))
+        switch (AppHelpers.GetLotteryGroup(Context.LotteryName, Context.LotteryCode))
         {
             case LotteryGroup.GPSSC:
-                return length == 5 && AppHelpers.smethod_182(openCode);
+                return length == 5 && AppHelpers.IsAllDigits(openCode);
             case LotteryGroup.GP11X5:
                 return length == 14;
             case LotteryGroup.GPPK10:
@@ -1260,7 +1259,7 @@ internal class TaskRunner
 
     /// <summary>
     /// OpenData mode only: takes the newest line's issue, keeps the text after the first space for
-    /// PK10 to drop the date, and stores smethod_285's result in LastExpect. A malformed line is
+    /// PK10 to drop the date, and stores GetNextExpect's result in LastExpect. A malformed line is
     /// ignored and LastExpect keeps its value.
     /// </summary>
     private void UpdateLastExpect()
@@ -1277,7 +1276,7 @@ internal class TaskRunner
                     string[] array2 = str.Split(' ');
                     str = array2[1];
                 }
-                LastExpect = AppHelpers.smethod_285(str, Context.LotteryCode);
+                LastExpect = AppHelpers.GetNextExpect(str, Context.LotteryCode);
             }
         }
         catch

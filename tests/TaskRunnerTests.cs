@@ -29,11 +29,11 @@ public class TaskRunnerTests
         AppStatus.WarnMessage = null;
         AppStatus.ErrorMessage.Clear();
         AppHelpers.NextExpect = "";
-        if (Directory.Exists(AppHelpers.smethod_59()))
+        if (Directory.Exists(AppHelpers.GetDataDirectory()))
         {
-            Directory.Delete(AppHelpers.smethod_59(), true);
+            Directory.Delete(AppHelpers.GetDataDirectory(), true);
         }
-        Directory.CreateDirectory(AppHelpers.smethod_59());
+        Directory.CreateDirectory(AppHelpers.GetDataDirectory());
     }
 
     /// <summary>
@@ -76,7 +76,7 @@ public class TaskRunnerTests
 
     private static void WriteHistory(LotteryType type, params string[] lines)
     {
-        File.WriteAllLines(AppHelpers.smethod_59() + AppHelpers.smethod_300(type) + ".txt", lines);
+        File.WriteAllLines(AppHelpers.GetDataDirectory() + AppHelpers.GetLotteryCode(type) + ".txt", lines);
     }
 
     [Fact]
@@ -92,7 +92,7 @@ public class TaskRunnerTests
             Assert.Equal(20, runner.Records.Count);
             Assert.Equal("1020\t12345", runner.Records[0]);
             Assert.Equal("1001\t12345", runner.Records[19]);
-            Assert.Equal(runner.Records, AppHelpers.smethod_41(runner.Context.FilePath));
+            Assert.Equal(runner.Records, AppHelpers.ReadLines(runner.Context.FilePath));
             Assert.Equal("1021", AppHelpers.NextExpect);
             Assert.Equal("1950", runner.Platform.Prize);
         }
@@ -208,7 +208,7 @@ public class TaskRunnerTests
             Assert.True(runner.FetchAndStore());
             string[] expected = { "1020\t11111", "1019\t11111", "1018\t11111", "1017\t11111" };
             Assert.Equal(expected, runner.Records);
-            Assert.Equal(expected, AppHelpers.smethod_41(runner.Context.FilePath));
+            Assert.Equal(expected, AppHelpers.ReadLines(runner.Context.FilePath));
         }
     }
 
@@ -223,10 +223,10 @@ public class TaskRunnerTests
         {
             TaskRunner runner = Runner(Fresh(ref AppConfig.ddyl_0), LotteryType.CQSSC);
             Assert.Equal(2, runner.CachedCount);
-            Assert.Equal(new[] { "1002\t22222", "1001\t11111" }, ResultStore.smethod_9("CQSSC", 10));
+            Assert.Equal(new[] { "1002\t22222", "1001\t11111" }, ResultStore.GetLatest("CQSSC", 10));
             Assert.True(runner.FetchAndStore());
             Assert.Equal(14, runner.CachedCount);
-            Assert.Equal(14, ResultStore.smethod_10("CQSSC"));
+            Assert.Equal(14, ResultStore.GetCount("CQSSC"));
             Assert.Equal(10, runner.Records.Count);
             Assert.Equal("1014\t33333", runner.Records[0]);
             Assert.Equal("1005\t33333", runner.Records[9]);
@@ -241,7 +241,7 @@ public class TaskRunnerTests
         TaskRunner runner = Runner(Fresh(ref AppConfig.gdyl_0), LotteryType.CQSSC);
         Assert.True(runner.FetchAndStore());
         Assert.Equal(new[] { "1002\t22222", "1001\t11111" }, runner.Records);
-        Assert.Equal(runner.Records, AppHelpers.smethod_41(runner.Context.FilePath));
+        Assert.Equal(runner.Records, AppHelpers.ReadLines(runner.Context.FilePath));
         Assert.Empty(AppConfig.list_11);
         Assert.True(AppConfig.bool_17);
     }
@@ -252,7 +252,7 @@ public class TaskRunnerTests
         WriteHistory(LotteryType.CQSSC, "1001\t11111", "1002\t22222");
         TaskRunner runner = Runner(new PTBase(), LotteryType.CQSSC);
         Assert.True(runner.FetchAndStore());
-        Assert.Equal(new[] { "1002\t22222", "1001\t11111" }, AppHelpers.smethod_41(runner.Context.FilePath));
+        Assert.Equal(new[] { "1002\t22222", "1001\t11111" }, AppHelpers.ReadLines(runner.Context.FilePath));
         AppConfig.appType_0 = AppType.OpenData;
         Assert.False(runner.FetchAndStore());
     }
@@ -387,7 +387,7 @@ public class TaskRunnerTests
             Assert.Equal(new[] { "GET /api/opencode/ssc/2000/1 ", "GET /api/opencode/ssc/3/2 ", "GET /api/opencode/ssc/3/3 " }, server.Requests.Take(3));
             Assert.Equal("POST /pt/opencode/0", server.Requests[3].Substring(0, 19));
             Assert.Equal(new[] { "1020\t12345", "1019\t12345", "1018\t12345" }, runner.Records);
-            Assert.Equal(3, ResultStore.smethod_10("CQSSC"));
+            Assert.Equal(3, ResultStore.GetCount("CQSSC"));
             Assert.Equal(3, runner.CachedCount);
             Assert.False(AppConfig.bool_15);
             Assert.True(AppConfig.bool_16);

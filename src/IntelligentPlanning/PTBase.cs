@@ -63,7 +63,7 @@ namespace IntelligentPlanning
 
         public virtual bool CheckLotteryIsVR(LotteryType pType)
         {
-            return AppHelpers.smethod_299(pType).StartsWith("VR");
+            return AppHelpers.GetLotteryName(pType).StartsWith("VR");
         }
 
         /// <summary>

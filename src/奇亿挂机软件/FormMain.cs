@@ -40,7 +40,7 @@ namespace 奇亿挂机软件
         {
             ListHistory.Items.Clear();
             ListHistory.Items.AddRange(pList.ToArray());
-            listLine = string.Format("{0}  {1}  下期 {2}  ", AppHelpers.smethod_299(pType), pCount, AppHelpers.NextExpect);
+            listLine = string.Format("{0}  {1}  下期 {2}  ", AppHelpers.GetLotteryName(pType), pCount, AppHelpers.NextExpect);
             LabelStatus.Text = listLine + AppStatus.WarnMessage;
             progressGate.bool_0 = true;
         }

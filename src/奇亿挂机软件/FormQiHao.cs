@@ -1,5 +1,5 @@
 /*
- * Shows a Windows Forms dialog whose caption, on load, is replaced by what AppHelpers.smethod_288
+ * Shows a Windows Forms dialog whose caption, on load, is replaced by what AppHelpers.GetFormCaption
  * returns for it.
  */
 using System;
@@ -16,7 +16,7 @@ namespace 奇亿挂机软件
 
         private void FormQiHao_Load(object sender, EventArgs e)
         {
-            this.Text=AppHelpers.smethod_288(Text);
+            this.Text=AppHelpers.GetFormCaption(Text);
         }
     }
 }
