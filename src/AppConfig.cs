@@ -6,64 +6,64 @@ public static class AppConfig
 {
     public delegate void RefreshListDelegate(List<string> pList, LotteryType pType, int pCount);
 
-    public static AppType appType_0 = AppType.Normal;
+    public static AppType appType = AppType.Normal;
 
     /// <summary>
     /// 待导入的开奖行
     /// </summary>
-    public static List<string> list_11 = new List<string>();
+    public static List<string> importLines = new List<string>();
 
     /// <summary>
     /// 开奖接口返回-1
     /// </summary>
-    public static bool bool_7 = false;
+    public static bool openCodeFailed = false;
 
     /// <summary>
     /// 下载历史开奖
     /// </summary>
-    public static bool bool_15 = false;
+    public static bool downloadHistory = false;
 
     /// <summary>
     /// 历史开奖已下载
     /// </summary>
-    public static bool bool_16 = false;
+    public static bool historyDownloaded = false;
 
     /// <summary>
     /// 导入的开奖行已读取
     /// </summary>
-    public static bool bool_17 = false;
+    public static bool importLinesRead = false;
 
     /// <summary>
     /// 历史开奖下载后开奖接口的超时毫秒数
     /// </summary>
-    public static int int_7 = 10000;
+    public static int openCodeTimeoutAfterDownload = 10000;
 
-    public static PTBase gdyl_0 = new PTBase { PTName = "GDYL" };
-    public static PTBase sund_0 = new PTBase { PTName = "SUND" };
+    public static PTBase gdyl = new PTBase { PTName = "GDYL" };
+    public static PTBase sund = new PTBase { PTName = "SUND" };
     public static PTBase fdyl = new PTBase { PTName = "FDYL" };
     public static PTBase hryl = new PTBase { PTName = "HRYL" };
-    public static PTBase fbao_0 = new PTBase { PTName = "FBAO" };
+    public static PTBase fbao = new PTBase { PTName = "FBAO" };
     public static PTBase shyl = new PTBase { PTName = "SHYL" };
     public static PTBase wtyl = new PTBase { PTName = "WTYL" };
     public static PTBase sjyl = new PTBase { PTName = "SJYL" };
     public static PTBase mtyl = new PTBase { PTName = "MTYL" };
-    public static PTBase qiyi_0 = new PTBase { PTName = "QIYI" };
-    public static PTBase ddyl_0 = new PTBase { PTName = "DDYL" };
+    public static PTBase qiyi = new PTBase { PTName = "QIYI" };
+    public static PTBase ddyl = new PTBase { PTName = "DDYL" };
     public static PTBase xhui = new PTBase { PTName = "XHUI" };
     public static PTBase lszx = new PTBase { PTName = "LSZX" };
-    public static PTBase lgzx_0 = new PTBase { PTName = "LGZX" };
+    public static PTBase lgzx = new PTBase { PTName = "LGZX" };
 
-    public static SCAccountData scaccountData_0 = new SCAccountData();
+    public static SCAccountData accountData = new SCAccountData();
 
-    public static RefreshListDelegate refreshListDelegate_0;
+    public static RefreshListDelegate refreshList;
 
     /// <summary>
     /// PK10期号 → 日期
     /// </summary>
-    public static Dictionary<string, string> dictionary_6 = new Dictionary<string, string>();
+    public static Dictionary<string, string> pk10ExpectDates = new Dictionary<string, string>();
 
     /// <summary>
     /// PTName → 彩种代码
     /// </summary>
-    public static Dictionary<string, string> dictionary_9 = new Dictionary<string, string>();
+    public static Dictionary<string, string> platformLotteryCodes = new Dictionary<string, string>();
 }

@@ -20,20 +20,20 @@ public static class Launcher
     public static void Main()
     {
         NameValueCollection settings = ConfigurationManager.AppSettings;
-        AppConfig.appType_0 = (AppType)Enum.Parse(typeof(AppType), settings["AppType"]);
-        AppConfig.scaccountData_0.PTID = settings["UserID"];
-        AppConfig.scaccountData_0.PTW = settings["Password"];
-        AppConfig.scaccountData_0.Configuration.OpenDataUrl = settings["OpenDataUrl"];
+        AppConfig.appType = (AppType)Enum.Parse(typeof(AppType), settings["AppType"]);
+        AppConfig.accountData.PTID = settings["UserID"];
+        AppConfig.accountData.PTW = settings["Password"];
+        AppConfig.accountData.Configuration.OpenDataUrl = settings["OpenDataUrl"];
         foreach (string pair in settings["LotteryMapping"].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
         {
-            AppConfig.scaccountData_0.Configuration.LotteryMapping[pair.Split('=')[0]] = pair.Split('=')[1];
+            AppConfig.accountData.Configuration.LotteryMapping[pair.Split('=')[0]] = pair.Split('=')[1];
         }
-        AppConfig.bool_15 = Convert.ToBoolean(settings["DownloadHistory"]);
+        AppConfig.downloadHistory = Convert.ToBoolean(settings["DownloadHistory"]);
         LotteryType lotteryType = (LotteryType)Enum.Parse(typeof(LotteryType), settings["Lottery"]);
         PTBase platform = typeof(AppConfig).GetFields().Select(t => t.GetValue(null)).OfType<PTBase>().First(t => t.PTName == settings["Platform"]);
-        AppConfig.dictionary_9[platform.PTName] = AppHelpers.GetLotteryCode(lotteryType);
+        AppConfig.platformLotteryCodes[platform.PTName] = AppHelpers.GetLotteryCode(lotteryType);
         string hint = "";
-        platform.PTLoginStatus = platform.WebLoginMain(AppConfig.scaccountData_0.PTID, AppConfig.scaccountData_0.PTW, ref hint);
+        platform.PTLoginStatus = platform.WebLoginMain(AppConfig.accountData.PTID, AppConfig.accountData.PTW, ref hint);
         if (!platform.PTLoginStatus)
         {
             AppStatus.WarnMessage = hint;

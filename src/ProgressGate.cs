@@ -4,10 +4,10 @@
 /// </summary>
 public class ProgressGate
 {
-    public bool bool_0 = false;
+    public bool listShown = false;
 
-    public bool method_0()
+    public bool IsListShown()
     {
-        return bool_0;
+        return listShown;
     }
 }

@@ -19,7 +19,7 @@ using static IntelligentPlanning.ConfigurationStatus;
 internal class TaskRunner
 {
     /// <summary>
-    /// Consulted only when a fetched batch reaches a record already known; method_0 then decides
+    /// Consulted only when a fetched batch reaches a record already known; IsListShown then decides
     /// whether an empty batch still counts as success.
     /// </summary>
     private ProgressGate progressGate;
@@ -105,7 +105,7 @@ internal class TaskRunner
         }
         // In OpenData mode ResultStore holds the history and the text file only seeds it; in other
         // modes the text file is read here and rewritten by FetchAndStore.
-        if (AppConfig.appType_0 == AppType.OpenData)
+        if (AppConfig.appType == AppType.OpenData)
         {
             CachedCount = ResultStore.GetCount(Context.LotteryCode);
             // A -1 from GetCount is handled as an empty store: an existing file is sorted and
@@ -142,14 +142,14 @@ internal class TaskRunner
 
     /// <summary>
     /// Fetches and, only on success, pushes Records, LotteryKind and CachedCount to the main window
-    /// through refreshListDelegate_0. Control.Invoke runs the delegate on the UI thread and blocks
+    /// through refreshList. Control.Invoke runs the delegate on the UI thread and blocks
     /// until it returns, so the worker waits for the refresh.
     /// </summary>
     public bool RefreshView()
     {
         if (FetchAndStore())
         {
-            Launcher.MainForm.Invoke(AppConfig.refreshListDelegate_0, new object[3] { Records, LotteryKind, CachedCount });
+            Launcher.MainForm.Invoke(AppConfig.refreshList, new object[3] { Records, LotteryKind, CachedCount });
             return true;
         }
         return false;
@@ -182,7 +182,7 @@ internal class TaskRunner
                     }
                 }
                 UpdateLastExpect();
-                if (AppConfig.appType_0 == AppType.OpenData)
+                if (AppConfig.appType == AppType.OpenData)
                 {
                     // Only the new lines are appended to the store, in ascending order, and
                     // Records is then reloaded from it with GetLatest.
@@ -215,13 +215,13 @@ internal class TaskRunner
     /// </summary>
     public bool FetchNewRecords()
     {
-        // Lines queued in list_11 take priority over any network call: Records is replaced by
-        // CopyLines's result, the queue is emptied and bool_17 is raised.
-        if (AppConfig.list_11.Count > 0)
+        // Lines queued in importLines take priority over any network call: Records is replaced by
+        // CopyLines's result, the queue is emptied and importLinesRead is raised.
+        if (AppConfig.importLines.Count > 0)
         {
-            Records = AppHelpers.CopyLines(AppConfig.list_11);
-            AppConfig.list_11.Clear();
-            AppConfig.bool_17 = true;
+            Records = AppHelpers.CopyLines(AppConfig.importLines);
+            AppConfig.importLines.Clear();
+            AppConfig.importLinesRead = true;
             return true;
         }
         if (Platform.PTLoginStatus)
@@ -229,14 +229,14 @@ internal class TaskRunner
             // Platforms are told apart by reference equality with the instances kept in AppConfig;
             // a platform not matched here falls through to false.
             int tLotteryID = Convert.ToInt32(Platform.GetBetsLotteryID(LotteryKind));
-            if (Platform == AppConfig.gdyl_0)
+            if (Platform == AppConfig.gdyl)
             {
                 if (FetchGdylResults(tLotteryID))
                 {
                     return true;
                 }
             }
-            else if (Platform == AppConfig.sund_0)
+            else if (Platform == AppConfig.sund)
             {
                 if (FetchSundResults(tLotteryID))
                 {
@@ -250,9 +250,9 @@ internal class TaskRunner
                     return true;
                 }
             }
-            else if (Platform == AppConfig.fbao_0 || Platform == AppConfig.shyl || Platform == AppConfig.wtyl || Platform == AppConfig.sjyl || Platform == AppConfig.mtyl)
+            else if (Platform == AppConfig.fbao || Platform == AppConfig.shyl || Platform == AppConfig.wtyl || Platform == AppConfig.sjyl || Platform == AppConfig.mtyl)
             {
-                if (AppConfig.bool_15)
+                if (AppConfig.downloadHistory)
                 {
                     // GetOpenData returns true while more pages remain, so the loop walks the bulk
                     // source page by page with a one-second pause; it also ends on the first
@@ -261,11 +261,11 @@ internal class TaskRunner
                     {
                         System.Threading.Thread.Sleep(1000);
                     }
-                    // Afterwards the bulk flag is cleared, bool_16 set and paging reset to 1 and
+                    // Afterwards the bulk flag is cleared, historyDownloaded set and paging reset to 1 and
                     // 2000; the downloaded lines stay in Records and NewRecords for the regular
                     // fetch and the save.
-                    AppConfig.bool_15 = false;
-                    AppConfig.bool_16 = true;
+                    AppConfig.downloadHistory = false;
+                    AppConfig.historyDownloaded = true;
                     DownLoadCount = 1;
                     DownLoadTotal = 2000;
                 }
@@ -274,14 +274,14 @@ internal class TaskRunner
                     return true;
                 }
             }
-            else if (Platform == AppConfig.qiyi_0 || Platform == AppConfig.ddyl_0 || Platform == AppConfig.xhui || Platform == AppConfig.lszx)
+            else if (Platform == AppConfig.qiyi || Platform == AppConfig.ddyl || Platform == AppConfig.xhui || Platform == AppConfig.lszx)
             {
                 if (FetchXhuiResults(tLotteryID))
                 {
                     return true;
                 }
             }
-            else if (Platform == AppConfig.lgzx_0)
+            else if (Platform == AppConfig.lgzx)
             {
                 // Lgzx lotteries that CheckLotteryIsVR reports use a separate login and request
                 // path.
@@ -298,7 +298,7 @@ internal class TaskRunner
                 }
             }
         }
-        else if (AppConfig.appType_0 != AppType.OpenData)
+        else if (AppConfig.appType != AppType.OpenData)
         {
             // Outside OpenData mode a logged-out platform still counts as success.
             return true;
@@ -318,15 +318,15 @@ internal class TaskRunner
             string webDName = Context.LotteryCode;
             string uri = string.Empty;
             string value = string.Empty;
-            if (AppConfig.scaccountData_0.Configuration.LotteryMapping.TryGetValue(webDName, out value))
+            if (AppConfig.accountData.Configuration.LotteryMapping.TryGetValue(webDName, out value))
             {
                 uri = string.Format(string.Format("{0}/api/opencode/{1}/{2}/{3}", AppInfo.OpenCodeUrl, value, DownLoadTotal, DownLoadCount));
             }
             string waander = "";
             int num = 10000;
-            if (AppConfig.bool_16)
+            if (AppConfig.historyDownloaded)
             {
-                num = AppConfig.int_7;
+                num = AppConfig.openCodeTimeoutAfterDownload;
             }
             HttpHelper.GetResponse(ref waander, uri, "GET", string.Empty, openDataUrl, num, "UTF-8", true, false, "");
             // Without a mapping for this lottery code, uri and value stay empty and the response
@@ -336,12 +336,12 @@ internal class TaskRunner
                 string paramString = "FASHAO";
                 waander = AppHelpers.DecodeOpenData(waander, paramString);
             }
-            // An empty answer or "-1" ends paging; "-1" additionally raises bool_7.
+            // An empty answer or "-1" ends paging; "-1" additionally raises openCodeFailed.
             if (waander == "" || waander == "-1")
             {
                 if (waander == "-1")
                 {
-                    AppConfig.bool_7 = true;
+                    AppConfig.openCodeFailed = true;
                 }
                 return false;
             }
@@ -424,7 +424,7 @@ internal class TaskRunner
                 }
                 return false;
             }
-            Platform.int_0 = 0;
+            Platform.failCount = 0;
             Platform.Expect = AppHelpers.GetTextBetween(waander, "GameSerialNumber\":\"", "\"", 0);
             // Expect is taken from the first GameSerialNumber in the response and passed through
             // FormatExpect, the same step applied to each issue below.
@@ -454,11 +454,11 @@ internal class TaskRunner
                     Context.ParsedCount++;
                     // The first line already in Records ends the scan. bAddData becomes true when
                     // earlier lines were collected or, with an empty batch, when
-                    // progressGate.method_0 returns false; clearing flag marks that overlap was
+                    // progressGate.IsListShown returns false; clearing flag marks that overlap was
                     // found.
                     if (knownRecords.ContainsKey(text6))
                     {
-                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
                         flag = false;
                         break;
                     }
@@ -506,7 +506,7 @@ internal class TaskRunner
                 Platform.AgainLoginMain(LotteryKind, waander, 10, false);
                 return false;
             }
-            Platform.int_0 = 0;
+            Platform.failCount = 0;
             Platform.Expect = AppHelpers.GetTextBetween(waander, "GameSerialNumber\":\"", "\"", 0);
             Platform.Expect = AppHelpers.FormatExpect(Platform.Expect, LotteryKind);
             // Prize is derived once from UserReturnPoint: a value of 5 gives 1800 + 5 × 2 × 10 =
@@ -541,7 +541,7 @@ internal class TaskRunner
                     Context.ParsedCount++;
                     if (knownRecords.ContainsKey(text6))
                     {
-                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
                         flag = false;
                         break;
                     }
@@ -602,7 +602,7 @@ internal class TaskRunner
                 Platform.AgainLoginMain(LotteryKind, waander, 10, false);
                 return false;
             }
-            Platform.int_0 = 0;
+            Platform.failCount = 0;
             if (Platform.Prize == "")
             {
                 string s = AppHelpers.GetTextBetween(waander, "\"UserReturnPoint\":", ",", 0);
@@ -635,7 +635,7 @@ internal class TaskRunner
                     Context.ParsedCount++;
                     if (knownRecords.ContainsKey(text5))
                     {
-                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
                         flag = false;
                         break;
                     }
@@ -718,7 +718,7 @@ internal class TaskRunner
                 }
                 return false;
             }
-            Platform.int_0 = 0;
+            Platform.failCount = 0;
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
             // Entries here are split on "},{" and every piece is parsed, including the last.
@@ -747,7 +747,7 @@ internal class TaskRunner
                     Context.ParsedCount++;
                     if (knownRecords.ContainsKey(text6))
                     {
-                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
                         flag = false;
                         break;
                     }
@@ -814,7 +814,7 @@ internal class TaskRunner
             // Ordered by issue in descending string order, so the newest comes first and the scan
             // stops at the newest known line.
             var list = JsonConvert.DeserializeObject<List<OpenCodeData>>(resp).OrderByDescending(t => t.issue);
-            Platform.int_0 = 0;
+            Platform.failCount = 0;
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
             foreach (var item2 in list)
@@ -838,7 +838,7 @@ internal class TaskRunner
                 text2 = FormatRecord(text2);
                 if (knownRecords.ContainsKey(text2))
                 {
-                    bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                    bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
                     flag = false;
                     break;
                 }
@@ -901,13 +901,13 @@ internal class TaskRunner
             postdata = Platform.ReplacePostdataChar(postdata).Replace("[", "(").Replace("]", ")");
             HttpHelper.GetResponse1(ref waander, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
             string text2 = AppHelpers.GetTextBetween(waander, "\"lottery_result_history\":[{", "}]", 0);
-            // Platform.bool_0 also forces a relogin, here with 3.
-            if (waander == "" || text2 == "" || Platform.CheckBreakConnect(waander) || Platform.bool_0)
+            // Platform.reloginFailed also forces a relogin, here with 3.
+            if (waander == "" || text2 == "" || Platform.CheckBreakConnect(waander) || Platform.reloginFailed)
             {
                 Platform.AgainLoginMain(LotteryKind, waander, 3, false);
                 return false;
             }
-            Platform.int_0 = 0;
+            Platform.failCount = 0;
             FbaoOpenCode fbaoOpenCode = JsonConvert.DeserializeObject<FbaoOpenCode>(waander);
             string text3 = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_value;
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
@@ -952,7 +952,7 @@ internal class TaskRunner
                 text8 = FormatRecord(text8);
                 if (knownRecords.ContainsKey(text8))
                 {
-                    bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                    bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
                     flag = false;
                     break;
                 }
@@ -1030,7 +1030,7 @@ internal class TaskRunner
                 Platform.AgainLoginMain(LotteryKind, resp, 10, false);
                 return false;
             }
-            Platform.int_0 = 0;
+            Platform.failCount = 0;
             XhuiOpenCode xhuiOpenCode = JsonConvert.DeserializeObject<XhuiOpenCode>(resp);
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool flag = true;
@@ -1052,7 +1052,7 @@ internal class TaskRunner
                     text5 = FormatRecord(text5);
                     if (knownRecords.ContainsKey(text5))
                     {
-                        bAddData = !progressGate.method_0() || dictionary.Count > 0;
+                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
                         flag = false;
                         break;
                     }
@@ -1196,7 +1196,7 @@ internal class TaskRunner
     }
 
     /// <summary>
-    /// For the code "PK10" only, prefixes the issue with a date: dictionary_6's entry for that
+    /// For the code "PK10" only, prefixes the issue with a date: pk10ExpectDates's entry for that
     /// issue, or else today's date as yyyy-MM-dd, so "1001\tcode" becomes "&lt;date&gt;
     /// 1001\tcode". The input must contain a tab, or indexing the second field throws. Known lines
     /// are matched by their full text, so the prefix decides whether a draw counts as stored.
@@ -1209,9 +1209,9 @@ internal class TaskRunner
             string text = str_.Split('\t')[0];
             string text2 = str_.Split('\t')[1];
             string text3 = DateTime.Now.ToString("yyyy-MM-dd");
-            if (AppConfig.dictionary_6.ContainsKey(text))
+            if (AppConfig.pk10ExpectDates.ContainsKey(text))
             {
-                text3 = AppConfig.dictionary_6[text];
+                text3 = AppConfig.pk10ExpectDates[text];
             }
             str_ = text3 + " " + text + "\t" + text2;
         }
@@ -1225,7 +1225,7 @@ internal class TaskRunner
     private int GetRetryCount(int defaultCount = 3)
     {
         int result = defaultCount;
-        if (AppConfig.appType_0 == AppType.OpenData)
+        if (AppConfig.appType == AppType.OpenData)
         {
             result = 100;
         }
@@ -1233,14 +1233,14 @@ internal class TaskRunner
     }
 
     /// <summary>
-    /// True outside OpenData mode; in OpenData mode only when dictionary_9 maps this platform's
+    /// True outside OpenData mode; in OpenData mode only when platformLotteryCodes maps this platform's
     /// PTName to this lottery code. A missing PTName key throws, which the callers' catch turns
     /// into a false return.
     /// </summary>
     private bool ShouldRelogin()
     {
         bool result = false;
-        if (AppConfig.appType_0 != AppType.OpenData || AppConfig.dictionary_9[Platform.PTName] == Context.LotteryCode)
+        if (AppConfig.appType != AppType.OpenData || AppConfig.platformLotteryCodes[Platform.PTName] == Context.LotteryCode)
         {
             result = true;
         }
@@ -1266,7 +1266,7 @@ internal class TaskRunner
     {
         try
         {
-            if (AppConfig.appType_0 == AppType.OpenData && Records.Count > 0)
+            if (AppConfig.appType == AppType.OpenData && Records.Count > 0)
             {
                 string text = Records[0];
                 string[] array = text.Split('\t');
@@ -1305,7 +1305,7 @@ internal class TaskRunner
 
     public static string GetOpenDataUrl()
     {
-        return AppConfig.scaccountData_0.Configuration.OpenDataUrl;
+        return AppConfig.accountData.Configuration.OpenDataUrl;
     }
 
     public static string GetTuhaoPlusUrl()

@@ -22,10 +22,10 @@ public class TaskRunnerTests
 
     public TaskRunnerTests()
     {
-        AppConfig.appType_0 = AppType.Normal;
-        AppConfig.list_11.Clear();
-        AppConfig.bool_7 = AppConfig.bool_15 = AppConfig.bool_16 = AppConfig.bool_17 = false;
-        AppConfig.dictionary_6.Clear();
+        AppConfig.appType = AppType.Normal;
+        AppConfig.importLines.Clear();
+        AppConfig.openCodeFailed = AppConfig.downloadHistory = AppConfig.historyDownloaded = AppConfig.importLinesRead = false;
+        AppConfig.pk10ExpectDates.Clear();
         AppStatus.WarnMessage = null;
         AppStatus.ErrorMessage.Clear();
         AppHelpers.NextExpect = "";
@@ -86,7 +86,7 @@ public class TaskRunnerTests
         draws.Insert(0, new[] { "1021", "" });
         using (TestServer server = new TestServer(r => Gdyl("1021", draws)))
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.gdyl_0), LotteryType.CQSSC);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.gdyl), LotteryType.CQSSC);
             Assert.True(runner.FetchAndStore());
             Assert.Equal("POST /pt/opencode/0 lotteryGameId=0", server.Requests.Single());
             Assert.Equal(20, runner.Records.Count);
@@ -104,7 +104,7 @@ public class TaskRunnerTests
         string reply = JsonConvert.SerializeObject(new { data = Draws("20261215-", 120, 20, "01,02,03,04,05").Select(d => new { n = d[0], o = d[1] }) });
         using (TestServer server = new TestServer(r => reply))
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.sund_0), LotteryType.GD11X5);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.sund), LotteryType.GD11X5);
             Assert.True(runner.FetchAndStore());
             Assert.Equal("POST /pt/opencode/1 {\"data\":1}", server.Requests.Single());
             Assert.Equal(20, runner.Records.Count);
@@ -115,7 +115,7 @@ public class TaskRunnerTests
     [Fact]
     public void FdylTakesTheNextIssueAndDatesPK10Lines()
     {
-        AppConfig.dictionary_6["1001"] = "2026-01-02";
+        AppConfig.pk10ExpectDates["1001"] = "2026-01-02";
         string drawings = JsonConvert.SerializeObject(new[] { new { issue = "1020", opencode = "01,02", next = new { issue = "1021" } } });
         string index = JsonConvert.SerializeObject(Draws("", 1020, 20, "10,09,08,07,06,05,04,03,02,01").Select(d => new { issue = d[0], opencode = d[1] }));
         using (TestServer server = new TestServer(r => r.Contains("/drawings") ? drawings : index))
@@ -171,7 +171,7 @@ public class TaskRunnerTests
         draws.Insert(0, new[] { "20261215-121", "" });
         using (TestServer server = new TestServer(r => Gdyl("", draws)))
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.lgzx_0), LotteryType.FC3D);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.lgzx), LotteryType.FC3D);
             Assert.True(runner.FetchAndStore());
             Assert.Equal("POST /pt/opencode/4 lotteryGameId=4", server.Requests.Single());
             Assert.Equal(20, runner.Records.Count);
@@ -188,7 +188,7 @@ public class TaskRunnerTests
         string page = "<input name=\"__RequestVerificationToken\" type=\"hidden\" value=\"tok\" />" + Gdyl("", Draws("20261215-", 120, 20, "01,02,03,04,05,06,07,08,09,10"));
         using (TestServer server = new TestServer(r => r.Contains("/vr/login/") ? "OK" : page))
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.lgzx_0), LotteryType.VRSC);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.lgzx), LotteryType.VRSC);
             Assert.True(runner.FetchAndStore());
             Assert.Equal(new[] { "GET /pt/vr/login/5 ", "GET /pt/opencode/5 " }, server.Requests);
             Assert.Equal(20, runner.Records.Count);
@@ -215,13 +215,13 @@ public class TaskRunnerTests
     [Fact]
     public void OpenDataSeedsTheStoreAppendsNewLinesAndReadsTheNewestTenBack()
     {
-        AppConfig.appType_0 = AppType.OpenData;
+        AppConfig.appType = AppType.OpenData;
         WriteHistory(LotteryType.CQSSC, "1002\t22222", "1001\t11111");
         List<string[]> draws = Draws("", 1014, 12, "3,3,3,3,3");
         draws.Add(new[] { "1002", "2,2,2,2,2" });
         using (TestServer server = new TestServer(r => Xhui("1015", draws)))
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.ddyl_0), LotteryType.CQSSC);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.ddyl), LotteryType.CQSSC);
             Assert.Equal(2, runner.CachedCount);
             Assert.Equal(new[] { "1002\t22222", "1001\t11111" }, ResultStore.GetLatest("CQSSC", 10));
             Assert.True(runner.FetchAndStore());
@@ -237,13 +237,13 @@ public class TaskRunnerTests
     [Fact]
     public void QueuedLinesReplaceTheHistoryBeforeAnyRequest()
     {
-        AppConfig.list_11.AddRange(new[] { "1001\t11111", "1002\t22222" });
-        TaskRunner runner = Runner(Fresh(ref AppConfig.gdyl_0), LotteryType.CQSSC);
+        AppConfig.importLines.AddRange(new[] { "1001\t11111", "1002\t22222" });
+        TaskRunner runner = Runner(Fresh(ref AppConfig.gdyl), LotteryType.CQSSC);
         Assert.True(runner.FetchAndStore());
         Assert.Equal(new[] { "1002\t22222", "1001\t11111" }, runner.Records);
         Assert.Equal(runner.Records, AppHelpers.ReadLines(runner.Context.FilePath));
-        Assert.Empty(AppConfig.list_11);
-        Assert.True(AppConfig.bool_17);
+        Assert.Empty(AppConfig.importLines);
+        Assert.True(AppConfig.importLinesRead);
     }
 
     [Fact]
@@ -253,7 +253,7 @@ public class TaskRunnerTests
         TaskRunner runner = Runner(new PTBase(), LotteryType.CQSSC);
         Assert.True(runner.FetchAndStore());
         Assert.Equal(new[] { "1002\t22222", "1001\t11111" }, AppHelpers.ReadLines(runner.Context.FilePath));
-        AppConfig.appType_0 = AppType.OpenData;
+        AppConfig.appType = AppType.OpenData;
         Assert.False(runner.FetchAndStore());
     }
 
@@ -263,14 +263,14 @@ public class TaskRunnerTests
         ProgressGate progressGate = new ProgressGate();
         Launcher.MainForm = new FormMain(progressGate);
         Assert.NotEqual(IntPtr.Zero, Launcher.MainForm.Handle);
-        AppConfig.list_11.AddRange(new[] { "1001\t11111", "1002\t22222" });
+        AppConfig.importLines.AddRange(new[] { "1001\t11111", "1002\t22222" });
         AppHelpers.NextExpect = "1003";
         AppStatus.WarnMessage = "warn";
         TaskRunner runner = new TaskRunner(progressGate, LotteryType.CQSSC, new PTBase(), 20, 100);
         Assert.True(runner.RefreshView());
         Assert.Equal(new object[] { "1002\t22222", "1001\t11111" }, Launcher.MainForm.ListHistory.Items.Cast<object>());
         Assert.Equal("重庆时时彩  -1  下期 1003  warn", Launcher.MainForm.LabelStatus.Text);
-        Assert.True(progressGate.method_0());
+        Assert.True(progressGate.IsListShown());
         Launcher.MainForm.Dispose();
     }
 
@@ -283,7 +283,7 @@ public class TaskRunnerTests
         Assert.NotEqual(IntPtr.Zero, Launcher.MainForm.Handle);
         using (TestServer server = new TestServer(r => "") { Status = 403 })
         {
-            TaskRunner runner = new TaskRunner(progressGate, LotteryType.CQSSC, Fresh(ref AppConfig.gdyl_0), 20, 100);
+            TaskRunner runner = new TaskRunner(progressGate, LotteryType.CQSSC, Fresh(ref AppConfig.gdyl), 20, 100);
             Assert.False(runner.RefreshView());
         }
         DateTime poll = DateTime.Now.AddMilliseconds(AppInfo.OpenCodeInterval * 3);
@@ -292,7 +292,7 @@ public class TaskRunnerTests
             Application.DoEvents();
         }
         Assert.Equal("平台开奖返回403，请联系平台客服确认。", Launcher.MainForm.LabelStatus.Text);
-        Assert.False(progressGate.method_0());
+        Assert.False(progressGate.IsListShown());
         Launcher.MainForm.Dispose();
         AppInfo.OpenCodeInterval = 8000;
     }
@@ -304,7 +304,7 @@ public class TaskRunnerTests
         string reply = "";
         using (TestServer server = new TestServer(r => reply))
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.qiyi_0), LotteryType.CQSSC, 3);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.qiyi), LotteryType.CQSSC, 3);
             reply = Xhui("1012", Draws("", 1011, 1, "1,1,1,1,1"));
             Assert.True(runner.FetchAndStore());
             Assert.Equal(new[] { "1011\t11111", "1010\t11111" }, runner.Records);
@@ -334,7 +334,7 @@ public class TaskRunnerTests
         draws.Add(new[] { "1001", good });
         using (TestServer server = new TestServer(r => Gdyl("1021", draws)))
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.lgzx_0), type, 1);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.lgzx), type, 1);
             Assert.True(runner.FetchAndStore());
             Assert.Equal("1001\t" + stored, runner.Records.Single());
         }
@@ -343,20 +343,20 @@ public class TaskRunnerTests
     [Fact]
     public void BrokenRepliesLogInAgainAfterTheCount()
     {
-        AppConfig.scaccountData_0.PTID = "u";
-        AppConfig.scaccountData_0.PTW = "p w";
+        AppConfig.accountData.PTID = "u";
+        AppConfig.accountData.PTW = "p w";
         using (TestServer server = new TestServer(r => r.Contains("/login") ? "OK" : "{\"Message\":\"请重新登录\"}"))
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.lgzx_0), LotteryType.CQSSC);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.lgzx), LotteryType.CQSSC);
             for (int i = 0; i < 9; i++)
             {
                 Assert.False(runner.FetchAndStore());
             }
             Assert.DoesNotContain(server.Requests, r => r.Contains("/login"));
-            runner.Platform.bool_0 = true;
+            runner.Platform.reloginFailed = true;
             Assert.False(runner.FetchAndStore());
             Assert.Equal("POST /pt/login username=u&password=p%20w", server.Requests.Last());
-            Assert.False(runner.Platform.bool_0);
+            Assert.False(runner.Platform.reloginFailed);
         }
     }
 
@@ -365,7 +365,7 @@ public class TaskRunnerTests
     {
         using (TestServer server = new TestServer(r => "") { Status = 403 })
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.gdyl_0), LotteryType.CQSSC);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.gdyl), LotteryType.CQSSC);
             Assert.False(runner.FetchAndStore());
             Assert.Equal("平台开奖返回403，请联系平台客服确认。", AppStatus.WarnMessage);
             Assert.Equal("开奖失败", AppStatus.ErrorMessage.Single().Type);
@@ -375,28 +375,28 @@ public class TaskRunnerTests
     [Fact]
     public void BulkDownloadPagesTheOpenCodeServiceUntilItsTotalAndKeepsTheDraws()
     {
-        AppConfig.appType_0 = AppType.OpenData;
-        AppConfig.scaccountData_0.Configuration.LotteryMapping["CQSSC"] = "ssc";
-        AppConfig.bool_15 = true;
+        AppConfig.appType = AppType.OpenData;
+        AppConfig.accountData.Configuration.LotteryMapping["CQSSC"] = "ssc";
+        AppConfig.downloadHistory = true;
         using (TestServer server = new TestServer(r => !r.Contains("/api/opencode/") ? Fbao("1021", Draws("", 1020, 20, "1,2,3,4,5"))
             : r.Contains("/ssc/") ? ZipHelper.Encoder(JsonConvert.SerializeObject(new { total = 3, current = r[r.Length - 2] - '0', Data = new[] { new { issue = (1021 - (r[r.Length - 2] - '0')).ToString(), code = "1,2,3,4,5" } } }))
             : ZipHelper.Encoder("-1")))
         {
-            TaskRunner runner = Runner(Fresh(ref AppConfig.fbao_0), LotteryType.CQSSC);
+            TaskRunner runner = Runner(Fresh(ref AppConfig.fbao), LotteryType.CQSSC);
             Assert.True(runner.FetchAndStore());
             Assert.Equal(new[] { "GET /api/opencode/ssc/2000/1 ", "GET /api/opencode/ssc/3/2 ", "GET /api/opencode/ssc/3/3 " }, server.Requests.Take(3));
             Assert.Equal("POST /pt/opencode/0", server.Requests[3].Substring(0, 19));
             Assert.Equal(new[] { "1020\t12345", "1019\t12345", "1018\t12345" }, runner.Records);
             Assert.Equal(3, ResultStore.GetCount("CQSSC"));
             Assert.Equal(3, runner.CachedCount);
-            Assert.False(AppConfig.bool_15);
-            Assert.True(AppConfig.bool_16);
-            Assert.False(AppConfig.bool_7);
+            Assert.False(AppConfig.downloadHistory);
+            Assert.True(AppConfig.historyDownloaded);
+            Assert.False(AppConfig.openCodeFailed);
 
-            AppConfig.scaccountData_0.Configuration.LotteryMapping["CQSSC"] = "none";
-            AppConfig.bool_15 = true;
+            AppConfig.accountData.Configuration.LotteryMapping["CQSSC"] = "none";
+            AppConfig.downloadHistory = true;
             Assert.True(runner.FetchAndStore());
-            Assert.True(AppConfig.bool_7);
+            Assert.True(AppConfig.openCodeFailed);
         }
     }
 }

@@ -29,12 +29,12 @@ namespace IntelligentPlanning
         /// <summary>
         /// 连续失败次数; the fetchers zero it on a good reply.
         /// </summary>
-        public int int_0 = 0;
+        public int failCount = 0;
 
         /// <summary>
         /// 重新登录失败
         /// </summary>
-        public bool bool_0 = false;
+        public bool reloginFailed = false;
 
         public virtual string GetLine()
         {
@@ -90,15 +90,15 @@ namespace IntelligentPlanning
 
         /// <summary>
         /// Counts the failure and, once pCount are reached, logs in again with the account from the
-        /// settings; bool_0 keeps whether that login failed.
+        /// settings; reloginFailed keeps whether that login failed.
         /// </summary>
         public virtual void AgainLoginMain(LotteryType pType, string pHint, int pCount, bool pFlag)
         {
-            int_0++;
-            if (int_0 >= pCount)
+            failCount++;
+            if (failCount >= pCount)
             {
                 string hint = "";
-                bool_0 = !WebLoginMain(AppConfig.scaccountData_0.PTID, AppConfig.scaccountData_0.PTW, ref hint);
+                reloginFailed = !WebLoginMain(AppConfig.accountData.PTID, AppConfig.accountData.PTW, ref hint);
             }
         }
 

@@ -30,7 +30,7 @@ namespace 奇亿挂机软件
             ClientSize = new System.Drawing.Size(420, 360);
             Controls.Add(ListHistory);
             Controls.Add(LabelStatus);
-            AppConfig.refreshListDelegate_0 = RefreshList;
+            AppConfig.refreshList = RefreshList;
             Timer warnTimer = new Timer { Interval = AppInfo.OpenCodeInterval, Enabled = true };
             warnTimer.Tick += delegate { LabelStatus.Text = listLine + AppStatus.WarnMessage; };
             Disposed += delegate { warnTimer.Dispose(); };
@@ -42,7 +42,7 @@ namespace 奇亿挂机软件
             ListHistory.Items.AddRange(pList.ToArray());
             listLine = string.Format("{0}  {1}  下期 {2}  ", AppHelpers.GetLotteryName(pType), pCount, AppHelpers.NextExpect);
             LabelStatus.Text = listLine + AppStatus.WarnMessage;
-            progressGate.bool_0 = true;
+            progressGate.listShown = true;
         }
     }
 }
