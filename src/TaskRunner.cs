@@ -245,7 +245,7 @@ internal class TaskRunner
             }
             else if (Platform == AppConfig.fdyl || Platform == AppConfig.hryl)
             {
-                if (fdyl_opencode(tLotteryID))
+                if (FetchFdylResults(tLotteryID))
                 {
                     return true;
                 }
@@ -312,77 +312,77 @@ internal class TaskRunner
     /// </summary>
     private bool GetOpenData(string openDataUrl, string tuhaoPlusUrl)
     {
-        bool flag = false;
+        bool morePages = false;
         try
         {
             string webDName = Context.LotteryCode;
             string uri = string.Empty;
-            string value = string.Empty;
-            if (AppConfig.accountData.Configuration.LotteryMapping.TryGetValue(webDName, out value))
+            string key = string.Empty;
+            if (AppConfig.accountData.Configuration.LotteryMapping.TryGetValue(webDName, out key))
             {
-                uri = string.Format(string.Format("{0}/api/opencode/{1}/{2}/{3}", AppInfo.OpenCodeUrl, value, DownLoadTotal, DownLoadCount));
+                uri = string.Format(string.Format("{0}/api/opencode/{1}/{2}/{3}", AppInfo.OpenCodeUrl, key, DownLoadTotal, DownLoadCount));
             }
-            string waander = "";
-            int num = 10000;
+            string response = "";
+            int timeout = 10000;
             if (AppConfig.historyDownloaded)
             {
-                num = AppConfig.openCodeTimeoutAfterDownload;
+                timeout = AppConfig.openCodeTimeoutAfterDownload;
             }
-            HttpHelper.GetResponse(ref waander, uri, "GET", string.Empty, openDataUrl, num, "UTF-8", true, false, "");
-            // Without a mapping for this lottery code, uri and value stay empty and the response
+            HttpHelper.GetResponse(ref response, uri, "GET", string.Empty, openDataUrl, timeout, "UTF-8", true, false, "");
+            // Without a mapping for this lottery code, uri and key stay empty and the response
             // is used without DecodeOpenData.
-            if (!string.IsNullOrEmpty(value))
+            if (!string.IsNullOrEmpty(key))
             {
                 string paramString = "FASHAO";
-                waander = AppHelpers.DecodeOpenData(waander, paramString);
+                response = AppHelpers.DecodeOpenData(response, paramString);
             }
             // An empty answer or "-1" ends paging; "-1" additionally raises openCodeFailed.
-            if (waander == "" || waander == "-1")
+            if (response == "" || response == "-1")
             {
-                if (waander == "-1")
+                if (response == "-1")
                 {
                     AppConfig.openCodeFailed = true;
                 }
                 return false;
             }
 
-            var data = JsonConvert.DeserializeObject<OpenCode>(waander);
+            var page = JsonConvert.DeserializeObject<OpenCode>(response);
             // Paging advances from the server's own counters: current 4 of total 5 sets
             // DownLoadCount to 5 and returns true; current 5 sets it to 6, past the total, so
             // the loop stops.
-            DownLoadCount = data.current + 1;
-            DownLoadTotal = data.total;
+            DownLoadCount = page.current + 1;
+            DownLoadTotal = page.total;
 
             // Each draw becomes "issue<TAB>code" with commas removed, e.g. issue 1001 with code
             // "1,2,3,4,5" gives "1001\t12345".
-            var array = data.Data.Select(t => string.Format("{0}{1}{2}", t.issue, '\t', t.code.Replace(",", string.Empty)));
-            foreach (var num3 in array)
+            var lines = page.Data.Select(t => string.Format("{0}{1}{2}", t.issue, '\t', t.code.Replace(",", string.Empty)));
+            foreach (var line in lines)
             {
                 // List.Contains scans the whole list, so lines repeated across pages are skipped
                 // at a cost linear in the size of Records for each line.
-                if (Records.Contains(num3))
+                if (Records.Contains(line))
                 {
                 }
                 else
                 {
-                    Records.Add(num3);
-                    NewRecords.Add(num3);
+                    Records.Add(line);
+                    NewRecords.Add(line);
                     CachedCount++;
                 }
             }
             if (DownLoadCount > DownLoadTotal)
             {
-                flag = false;
+                morePages = false;
             }
             else
             {
-                flag = true;
+                morePages = true;
             }
         }
         catch
         {
         }
-        return flag;
+        return morePages;
     }
 
     /// <summary>
@@ -400,8 +400,8 @@ internal class TaskRunner
         Context.ParsedCount = 0;
         // Batch of new lines. Only the keys are used, so a line met twice in one response is kept
         // once.
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        string waander = "";
+        Dictionary<string, string> batch = new Dictionary<string, string>();
+        string response = "";
         try
         {
             if (!Platform.VRWebLoginMain(LotteryKind))
@@ -410,68 +410,68 @@ internal class TaskRunner
             }
             string indexCode = Platform.GetIndexCode(LotteryKind);
             string indexLine = Platform.GetIndexLine();
-            HttpHelper.GetResponse(ref waander, indexCode, "GET", string.Empty, indexLine, 10000, "UTF-8", true, false, "");
-            string text = AppHelpers.GetTextBetween(waander, "\"OldIssues\":", "}]", 0);
+            HttpHelper.GetResponse(ref response, indexCode, "GET", string.Empty, indexLine, 10000, "UTF-8", true, false, "");
+            string oldIssues = AppHelpers.GetTextBetween(response, "\"OldIssues\":", "}]", 0);
             int retryCount = GetRetryCount();
             // A missing body, a missing history section or CheckBreakConnect counts as a dropped
             // session; relogin is attempted only when ShouldRelogin agrees, and the call returns
             // false without touching Records.
-            if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
+            if (response == "" || oldIssues == "" || Platform.CheckBreakConnect(response))
             {
                 if (ShouldRelogin())
                 {
-                    Platform.AgainLoginMain(LotteryKind, waander, retryCount, false);
+                    Platform.AgainLoginMain(LotteryKind, response, retryCount, false);
                 }
                 return false;
             }
             Platform.failCount = 0;
-            Platform.Expect = AppHelpers.GetTextBetween(waander, "GameSerialNumber\":\"", "\"", 0);
+            Platform.Expect = AppHelpers.GetTextBetween(response, "GameSerialNumber\":\"", "\"", 0);
             // Expect is taken from the first GameSerialNumber in the response and passed through
             // FormatExpect, the same step applied to each issue below.
             Platform.Expect = AppHelpers.FormatExpect(Platform.Expect, LotteryKind);
-            Platform.Token = AppHelpers.GetTextBetween(waander, "value=\"", "\"", waander.IndexOf("__RequestVerificationToken"));
+            Platform.Token = AppHelpers.GetTextBetween(response, "value=\"", "\"", response.IndexOf("__RequestVerificationToken"));
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
-            bool flag = true;
+            bool noOverlap = true;
             // Splitting on "}," yields one piece per issue.
-            string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
+            string[] array = Microsoft.VisualBasic.Strings.Split(oldIssues, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
             for (int i = 0; i < array.Length; i++)
             {
-                string text3 = array[i];
-                string text4 = AppHelpers.GetTextBetween(text3, "GameSerialNumber\":\"", "\"", 0);
-                text4 = AppHelpers.FormatExpect(text4, LotteryKind);
-                string text5 = AppHelpers.TrimCode(AppHelpers.GetTextBetween(text3, "GameWinningNumber\":\"", "\"", 0));
-                text5 = AppHelpers.RemoveSeparators(text5, LotteryKind);
+                string piece = array[i];
+                string issue = AppHelpers.GetTextBetween(piece, "GameSerialNumber\":\"", "\"", 0);
+                issue = AppHelpers.FormatExpect(issue, LotteryKind);
+                string code = AppHelpers.TrimCode(AppHelpers.GetTextBetween(piece, "GameWinningNumber\":\"", "\"", 0));
+                code = AppHelpers.RemoveSeparators(code, LotteryKind);
                 // Racing-style lotteries, matched by name, get their code reshaped with
                 // FormatPK10Code before validation.
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("赛车") || Context.LotteryName.Contains("游泳") || Context.LotteryName.Contains("快艇"))
                 {
-                    text5 = AppHelpers.FormatPK10Code(text5);
+                    code = AppHelpers.FormatPK10Code(code);
                 }
-                if (IsValidOpenCode(text5))
+                if (IsValidOpenCode(code))
                 {
-                    string text6 = text4 + "\t" + text5;
-                    text6 = FormatRecord(text6);
+                    string line = issue + "\t" + code;
+                    line = FormatRecord(line);
                     Context.ParsedCount++;
                     // The first line already in Records ends the scan. bAddData becomes true when
                     // earlier lines were collected or, with an empty batch, when
-                    // progressGate.IsListShown returns false; clearing flag marks that overlap was
+                    // progressGate.IsListShown returns false; clearing noOverlap marks that overlap was
                     // found.
-                    if (knownRecords.ContainsKey(text6))
+                    if (knownRecords.ContainsKey(line))
                     {
-                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
-                        flag = false;
+                        bAddData = !progressGate.IsListShown() || batch.Count > 0;
+                        noOverlap = false;
                         break;
                     }
-                    if (!dictionary.ContainsKey(text6))
+                    if (!batch.ContainsKey(line))
                     {
-                        dictionary[text6] = "";
+                        batch[line] = "";
                         Context.SavedCount++;
                     }
                 }
             }
             // CheckResetNeeded only runs when no overlap was found; its effect comes through the
             // ref argument and its return value is not used.
-            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
             {
             }
         }
@@ -479,7 +479,7 @@ internal class TaskRunner
         {
         }
         // Runs whether or not the try body threw; with bAddData still false nothing is added.
-        AppendNewRecords(bAddData, dictionary);
+        AppendNewRecords(bAddData, batch);
         return bAddData;
     }
 
@@ -492,67 +492,67 @@ internal class TaskRunner
         bool bAddData = false;
         Context.SavedCount = 0;
         Context.ParsedCount = 0;
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        string waander = "";
+        Dictionary<string, string> batch = new Dictionary<string, string>();
+        string response = "";
         try
         {
             string indexCode = Platform.GetIndexCode(LotteryKind);
             string lotteryLine = Platform.GetLotteryLine(LotteryKind, false);
             string postdata = string.Format("lotteryGameId={0}", lotteryId);
-            HttpHelper.GetResponse(ref waander, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
-            string text = AppHelpers.GetTextBetween(waander, "\"OldIssues\":[", "]", 0);
-            if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
+            HttpHelper.GetResponse(ref response, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
+            string oldIssues = AppHelpers.GetTextBetween(response, "\"OldIssues\":[", "]", 0);
+            if (response == "" || oldIssues == "" || Platform.CheckBreakConnect(response))
             {
-                Platform.AgainLoginMain(LotteryKind, waander, 10, false);
+                Platform.AgainLoginMain(LotteryKind, response, 10, false);
                 return false;
             }
             Platform.failCount = 0;
-            Platform.Expect = AppHelpers.GetTextBetween(waander, "GameSerialNumber\":\"", "\"", 0);
+            Platform.Expect = AppHelpers.GetTextBetween(response, "GameSerialNumber\":\"", "\"", 0);
             Platform.Expect = AppHelpers.FormatExpect(Platform.Expect, LotteryKind);
             // Prize is derived once from UserReturnPoint: a value of 5 gives 1800 + 5 × 2 × 10 =
             // 1900. A non-numeric value throws inside the try, so that poll returns false.
             if (Platform.Prize == "")
             {
-                string s = AppHelpers.GetTextBetween(waander, "\"UserReturnPoint\":", ",", 0);
-                Platform.Prize = (1800.0 + Convert.ToDouble(s) * 2.0 * 10.0).ToString();
+                string returnPoint = AppHelpers.GetTextBetween(response, "\"UserReturnPoint\":", ",", 0);
+                Platform.Prize = (1800.0 + Convert.ToDouble(returnPoint) * 2.0 * 10.0).ToString();
             }
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
-            bool flag = true;
-            string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
+            bool noOverlap = true;
+            string[] array = Microsoft.VisualBasic.Strings.Split(oldIssues, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
             for (int i = 0; i < array.Length; i++)
             {
-                string text3 = array[i];
-                string text4 = AppHelpers.GetTextBetween(text3, "GameSerialNumber\":\"", "\"", 0);
-                text4 = AppHelpers.FormatExpect(text4, LotteryKind);
-                string text5 = AppHelpers.TrimCode(AppHelpers.GetTextBetween(text3, "GameWinningNumber\":\"", "\"", 0));
-                text5 = AppHelpers.RemoveSeparators(text5, LotteryKind);
+                string piece = array[i];
+                string issue = AppHelpers.GetTextBetween(piece, "GameSerialNumber\":\"", "\"", 0);
+                issue = AppHelpers.FormatExpect(issue, LotteryKind);
+                string code = AppHelpers.TrimCode(AppHelpers.GetTextBetween(piece, "GameWinningNumber\":\"", "\"", 0));
+                code = AppHelpers.RemoveSeparators(code, LotteryKind);
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
                 {
-                    text5 = AppHelpers.FormatPK10Code(text5);
+                    code = AppHelpers.FormatPK10Code(code);
                 }
                 else if (Context.LotteryName.Contains("11选5"))
                 {
-                    text5 = AppHelpers.Format11X5Code(text5);
+                    code = AppHelpers.Format11X5Code(code);
                 }
-                if (IsValidOpenCode(text5))
+                if (IsValidOpenCode(code))
                 {
-                    string text6 = text4 + "\t" + text5;
-                    text6 = FormatRecord(text6);
+                    string line = issue + "\t" + code;
+                    line = FormatRecord(line);
                     Context.ParsedCount++;
-                    if (knownRecords.ContainsKey(text6))
+                    if (knownRecords.ContainsKey(line))
                     {
-                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
-                        flag = false;
+                        bAddData = !progressGate.IsListShown() || batch.Count > 0;
+                        noOverlap = false;
                         break;
                     }
-                    if (!dictionary.ContainsKey(text6))
+                    if (!batch.ContainsKey(line))
                     {
-                        dictionary[text6] = "";
+                        batch[line] = "";
                         Context.SavedCount++;
                     }
                 }
             }
-            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
             {
             }
         }
@@ -575,7 +575,7 @@ internal class TaskRunner
         catch
         {
         }
-        AppendNewRecords(bAddData, dictionary);
+        AppendNewRecords(bAddData, batch);
         return bAddData;
     }
 
@@ -588,65 +588,65 @@ internal class TaskRunner
         bool bAddData = false;
         Context.SavedCount = 0;
         Context.ParsedCount = 0;
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        string waander = "";
+        Dictionary<string, string> batch = new Dictionary<string, string>();
+        string response = "";
         try
         {
             string indexCode = Platform.GetIndexCode(LotteryKind);
             string lotteryLine = Platform.GetLotteryLine(LotteryKind, false);
             string postdata = string.Format("lotteryGameId={0}", lotteryId);
-            HttpHelper.GetResponse(ref waander, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
-            string text = AppHelpers.GetTextBetween(waander, "\"OldIssues\":[", "]", 0);
-            if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
+            HttpHelper.GetResponse(ref response, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
+            string oldIssues = AppHelpers.GetTextBetween(response, "\"OldIssues\":[", "]", 0);
+            if (response == "" || oldIssues == "" || Platform.CheckBreakConnect(response))
             {
-                Platform.AgainLoginMain(LotteryKind, waander, 10, false);
+                Platform.AgainLoginMain(LotteryKind, response, 10, false);
                 return false;
             }
             Platform.failCount = 0;
             if (Platform.Prize == "")
             {
-                string s = AppHelpers.GetTextBetween(waander, "\"UserReturnPoint\":", ",", 0);
-                Platform.Prize = (1850.0 + Convert.ToDouble(s) * 2.0 * 10.0).ToString();
+                string returnPoint = AppHelpers.GetTextBetween(response, "\"UserReturnPoint\":", ",", 0);
+                Platform.Prize = (1850.0 + Convert.ToDouble(returnPoint) * 2.0 * 10.0).ToString();
             }
             // The same reply is read twice: as text for the history and as GdylOpenCode for the
             // next-issue logic below.
-            GdylOpenCode gdylOpenCode = JsonConvert.DeserializeObject<GdylOpenCode>(waander);
+            GdylOpenCode gdylOpenCode = JsonConvert.DeserializeObject<GdylOpenCode>(response);
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
-            bool flag = true;
-            string[] array = Microsoft.VisualBasic.Strings.Split(text, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
+            bool noOverlap = true;
+            string[] array = Microsoft.VisualBasic.Strings.Split(oldIssues, "},", -1, Microsoft.VisualBasic.CompareMethod.Binary);
             for (int i = 0; i < array.Length; i++)
             {
-                string waander2 = array[i];
-                string text3 = AppHelpers.GetTextBetween(waander2, "GameSerialNumber\":\"", "\"", 0);
-                string text4 = AppHelpers.TrimCode(AppHelpers.GetTextBetween(waander2, "GameWinningNumber\":\"", "\"", 0));
-                text4 = AppHelpers.RemoveSeparators(text4, LotteryKind);
+                string piece = array[i];
+                string issue = AppHelpers.GetTextBetween(piece, "GameSerialNumber\":\"", "\"", 0);
+                string code = AppHelpers.TrimCode(AppHelpers.GetTextBetween(piece, "GameWinningNumber\":\"", "\"", 0));
+                code = AppHelpers.RemoveSeparators(code, LotteryKind);
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
                 {
-                    text4 = AppHelpers.FormatPK10Code(text4);
+                    code = AppHelpers.FormatPK10Code(code);
                 }
                 else if (Context.LotteryName.Contains("11选5"))
                 {
-                    text4 = AppHelpers.Format11X5Code(text4);
+                    code = AppHelpers.Format11X5Code(code);
                 }
-                if (IsValidOpenCode(text4))
+                if (IsValidOpenCode(code))
                 {
-                    string text5 = text3 + "\t" + text4;
-                    text5 = FormatRecord(text5);
+                    string line = issue + "\t" + code;
+                    line = FormatRecord(line);
                     Context.ParsedCount++;
-                    if (knownRecords.ContainsKey(text5))
+                    if (knownRecords.ContainsKey(line))
                     {
-                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
-                        flag = false;
+                        bAddData = !progressGate.IsListShown() || batch.Count > 0;
+                        noOverlap = false;
                         break;
                     }
-                    if (!dictionary.ContainsKey(text5))
+                    if (!batch.ContainsKey(line))
                     {
-                        dictionary[text5] = "";
+                        batch[line] = "";
                         Context.SavedCount++;
                     }
                 }
             }
-            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
             {
             }
             // On the first poll Expect is taken from OddsRestrict.SerialNumber. Later it advances
@@ -659,9 +659,9 @@ internal class TaskRunner
             }
             else
             {
-                string text6 = gdylOpenCode.OldIssues.FirstOrDefault(t => t.GameSerialNumber.Equals(Platform.Expect))?.GameWinningNumber;
-                var result = gdylOpenCode?.OldIssues?.Exists(t => t.GameSerialNumber.Equals(Platform.Expect));
-                if (!string.IsNullOrEmpty(text6) || !result.GetValueOrDefault())
+                string expectCode = gdylOpenCode.OldIssues.FirstOrDefault(t => t.GameSerialNumber.Equals(Platform.Expect))?.GameWinningNumber;
+                var expectListed = gdylOpenCode?.OldIssues?.Exists(t => t.GameSerialNumber.Equals(Platform.Expect));
+                if (!string.IsNullOrEmpty(expectCode) || !expectListed.GetValueOrDefault())
                 {
                     Platform.Expect = gdylOpenCode.OddsRestrict.SerialNumber;
                     AppHelpers.NextExpect = Platform.Expect;
@@ -685,7 +685,7 @@ internal class TaskRunner
         catch
         {
         }
-        AppendNewRecords(bAddData, dictionary);
+        AppendNewRecords(bAddData, batch);
         return bAddData;
     }
 
@@ -698,8 +698,8 @@ internal class TaskRunner
         bool bAddData = false;
         Context.SavedCount = 0;
         Context.ParsedCount = 0;
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        string waander = "";
+        Dictionary<string, string> batch = new Dictionary<string, string>();
+        string response = "";
         try
         {
             string indexCode = Platform.GetIndexCode(LotteryKind);
@@ -707,58 +707,58 @@ internal class TaskRunner
             // Parentheses stand in for braces because string.Format treats braces as placeholders;
             // id 5 becomes {"data":5} after the replacements.
             string postdata = string.Format("(\"data\":{0})", lotteryId).Replace("(", "{").Replace(")", "}");
-            HttpHelper.GetResponse1(ref waander, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
-            string text = AppHelpers.GetTextBetween(waander, "\"data\":[{", "}]", 0);
+            HttpHelper.GetResponse1(ref response, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
+            string entries = AppHelpers.GetTextBetween(response, "\"data\":[{", "}]", 0);
             int retryCount = GetRetryCount();
-            if (waander == "" || text == "" || Platform.CheckBreakConnect(waander))
+            if (response == "" || entries == "" || Platform.CheckBreakConnect(response))
             {
                 if (ShouldRelogin())
                 {
-                    Platform.AgainLoginMain(LotteryKind, waander, retryCount, false);
+                    Platform.AgainLoginMain(LotteryKind, response, retryCount, false);
                 }
                 return false;
             }
             Platform.failCount = 0;
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
-            bool flag = true;
+            bool noOverlap = true;
             // Entries here are split on "},{" and every piece is parsed, including the last.
-            string[] array = Microsoft.VisualBasic.Strings.Split(text, "},{", -1, Microsoft.VisualBasic.CompareMethod.Binary);
+            string[] array = Microsoft.VisualBasic.Strings.Split(entries, "},{", -1, Microsoft.VisualBasic.CompareMethod.Binary);
             for (int i = 0; i < array.Length; i++)
             {
-                string text3 = array[i];
-                string text4 = AppHelpers.GetTextBetween(text3, "\"n\":\"", "\"", 0);
+                string piece = array[i];
+                string issue = AppHelpers.GetTextBetween(piece, "\"n\":\"", "\"", 0);
                 // The issue goes through GetAppExpect and then FormatExpect; RemoveSeparators is skipped
                 // for 11选5 codes.
-                text4 = Platform.GetAppExpect(LotteryKind, text4, false);
-                text4 = AppHelpers.FormatExpect(text4, LotteryKind);
-                string text5 = AppHelpers.GetTextBetween(text3, "\"o\":\"", "\"", 0);
+                issue = Platform.GetAppExpect(LotteryKind, issue, false);
+                issue = AppHelpers.FormatExpect(issue, LotteryKind);
+                string code = AppHelpers.GetTextBetween(piece, "\"o\":\"", "\"", 0);
                 if (!Context.LotteryName.Contains("11选5"))
                 {
-                    text5 = AppHelpers.RemoveSeparators(text5, LotteryKind);
+                    code = AppHelpers.RemoveSeparators(code, LotteryKind);
                 }
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
                 {
-                    text5 = AppHelpers.FormatPK10Code(text5);
+                    code = AppHelpers.FormatPK10Code(code);
                 }
-                if (IsValidOpenCode(text5))
+                if (IsValidOpenCode(code))
                 {
-                    string text6 = text4 + "\t" + text5;
-                    text6 = FormatRecord(text6);
+                    string line = issue + "\t" + code;
+                    line = FormatRecord(line);
                     Context.ParsedCount++;
-                    if (knownRecords.ContainsKey(text6))
+                    if (knownRecords.ContainsKey(line))
                     {
-                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
-                        flag = false;
+                        bAddData = !progressGate.IsListShown() || batch.Count > 0;
+                        noOverlap = false;
                         break;
                     }
-                    if (!dictionary.ContainsKey(text6))
+                    if (!batch.ContainsKey(line))
                     {
-                        dictionary[text6] = "";
+                        batch[line] = "";
                         Context.SavedCount++;
                     }
                 }
             }
-            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
             {
             }
         }
@@ -779,7 +779,7 @@ internal class TaskRunner
         catch
         {
         }
-        AppendNewRecords(bAddData, dictionary);
+        AppendNewRecords(bAddData, batch);
         return bAddData;
     }
 
@@ -787,68 +787,68 @@ internal class TaskRunner
     /// Fdyl/Hryl fetch using two GET requests: the drawings endpoint for the next issue, then the
     /// index endpoint for history. No IsValidOpenCode check is applied here.
     /// </summary>
-    private bool fdyl_opencode(int lotteryId)
+    private bool FetchFdylResults(int lotteryId)
     {
         bool bAddData = false;
         Context.SavedCount = 0;
         Context.ParsedCount = 0;
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        string resp = string.Empty;
+        Dictionary<string, string> batch = new Dictionary<string, string>();
+        string response = string.Empty;
         try
         {
             string indexCode = Platform.GetIndexCode(LotteryKind);
-            string lottery1 = $"{Platform.GetLine()}/api/v1/lotteries/ids={Platform.GetBetsLotteryID(LotteryKind)}/drawings";
+            string drawingsLine = $"{Platform.GetLine()}/api/v1/lotteries/ids={Platform.GetBetsLotteryID(LotteryKind)}/drawings";
             string indexLine = Platform.GetIndexLine();
-            HttpHelper.GetResponse1(ref resp, lottery1, "GET", "", indexLine, 10000, "UTF-8", true, "", false);
-            var res = JsonConvert.DeserializeObject<List<OpenCodeData>>(resp);
+            HttpHelper.GetResponse1(ref response, drawingsLine, "GET", "", indexLine, 10000, "UTF-8", true, "", false);
+            var drawings = JsonConvert.DeserializeObject<List<OpenCodeData>>(response);
             // A null or empty first list makes these lines throw; the catch then leaves bAddData
             // false and nothing is merged.
-            var item = res.FirstOrDefault();
+            var latest = drawings.FirstOrDefault();
             // Expect moves to next.issue only when the first drawing already carries an opencode.
-            if (!string.IsNullOrEmpty(item.opencode))
+            if (!string.IsNullOrEmpty(latest.opencode))
             {
-                Platform.Expect = res.FirstOrDefault().next.issue;
+                Platform.Expect = drawings.FirstOrDefault().next.issue;
                 AppHelpers.NextExpect = Platform.Expect;
             }
-            HttpHelper.GetResponse1(ref resp, indexCode, "GET", "", indexLine, 10000, "UTF-8", true, "", false);
+            HttpHelper.GetResponse1(ref response, indexCode, "GET", "", indexLine, 10000, "UTF-8", true, "", false);
             // Ordered by issue in descending string order, so the newest comes first and the scan
             // stops at the newest known line.
-            var list = JsonConvert.DeserializeObject<List<OpenCodeData>>(resp).OrderByDescending(t => t.issue);
+            var history = JsonConvert.DeserializeObject<List<OpenCodeData>>(response).OrderByDescending(t => t.issue);
             Platform.failCount = 0;
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
-            bool flag = true;
-            foreach (var item2 in list)
+            bool noOverlap = true;
+            foreach (var drawing in history)
             {
-                if (item2.opencode == null)
+                if (drawing.opencode == null)
                 {
                     continue;
                 }
                 Context.ParsedCount++;
                 // Commas are removed except for 11选5 and PK10/飞艇, which keep the code as sent.
-                string text = item2.opencode.Replace(",", string.Empty);
+                string code = drawing.opencode.Replace(",", string.Empty);
                 if (Context.LotteryName.Contains("11选5"))
                 {
-                    text = item2.opencode;
+                    code = drawing.opencode;
                 }
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
                 {
-                    text = item2.opencode;
+                    code = drawing.opencode;
                 }
-                string text2 = item2.issue + "\t" + text;
-                text2 = FormatRecord(text2);
-                if (knownRecords.ContainsKey(text2))
+                string line = drawing.issue + "\t" + code;
+                line = FormatRecord(line);
+                if (knownRecords.ContainsKey(line))
                 {
-                    bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
-                    flag = false;
+                    bAddData = !progressGate.IsListShown() || batch.Count > 0;
+                    noOverlap = false;
                     break;
                 }
-                if (!dictionary.ContainsKey(text2))
+                if (!batch.ContainsKey(line))
                 {
-                    dictionary[text2] = string.Empty;
+                    batch[line] = string.Empty;
                     Context.SavedCount++;
                 }
             }
-            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
             {
             }
         }
@@ -869,7 +869,7 @@ internal class TaskRunner
         catch (Exception)
         {
         }
-        AppendNewRecords(bAddData, dictionary);
+        AppendNewRecords(bAddData, batch);
         return bAddData;
     }
 
@@ -883,8 +883,8 @@ internal class TaskRunner
         bool bAddData = false;
         Context.SavedCount = 0;
         Context.ParsedCount = 0;
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        string waander = "";
+        Dictionary<string, string> batch = new Dictionary<string, string>();
+        string response = "";
         string indexCode;
         string indexLine;
         string postdata;
@@ -892,26 +892,26 @@ internal class TaskRunner
         {
             indexCode = Platform.GetIndexCode(LotteryKind);
             indexLine = Platform.GetIndexLine();
-            int num = 20;
+            int rowCount = 20;
             // The template avoids literal braces for string.Format: round brackets stand where
             // braces would be and square brackets where round ones would be. After formatting and
             // ReplacePostdataChar, the square brackets are turned back into round ones.
-            string text = "(\"operationName\":\"GetLotteryCycle\",\"variables\":(\"game_id\":{0},\"row_count\":{1}),\"query\":\"query GetLotteryCycle[$game_id: Int!, $row_count: Int] (\n  LotteryGame[game_id: $game_id] (\n    game_id\n    game_value\n    lottery_cycle_now (\n      now_cycle_id\n      now_cycle_value\n      now_cycle_count_down\n      last_cycle_value\n      last_cycle_game_result\n      future_cycle_list (\n        cycle_id\n        cycle_value\n        __typename\n      )\n      __typename\n    )\n    lottery_result_history[row_count: $row_count] (\n      cycle_value\n      game_result\n      open_time\n      __typename\n    )\n    __typename\n  )\n)\n\")";
-            postdata = string.Format(text, Platform.GetBetsLotteryID(LotteryKind), num);
+            string template = "(\"operationName\":\"GetLotteryCycle\",\"variables\":(\"game_id\":{0},\"row_count\":{1}),\"query\":\"query GetLotteryCycle[$game_id: Int!, $row_count: Int] (\n  LotteryGame[game_id: $game_id] (\n    game_id\n    game_value\n    lottery_cycle_now (\n      now_cycle_id\n      now_cycle_value\n      now_cycle_count_down\n      last_cycle_value\n      last_cycle_game_result\n      future_cycle_list (\n        cycle_id\n        cycle_value\n        __typename\n      )\n      __typename\n    )\n    lottery_result_history[row_count: $row_count] (\n      cycle_value\n      game_result\n      open_time\n      __typename\n    )\n    __typename\n  )\n)\n\")";
+            postdata = string.Format(template, Platform.GetBetsLotteryID(LotteryKind), rowCount);
             postdata = Platform.ReplacePostdataChar(postdata).Replace("[", "(").Replace("]", ")");
-            HttpHelper.GetResponse1(ref waander, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
-            string text2 = AppHelpers.GetTextBetween(waander, "\"lottery_result_history\":[{", "}]", 0);
+            HttpHelper.GetResponse1(ref response, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
+            string history = AppHelpers.GetTextBetween(response, "\"lottery_result_history\":[{", "}]", 0);
             // Platform.reloginFailed also forces a relogin, here with 3.
-            if (waander == "" || text2 == "" || Platform.CheckBreakConnect(waander) || Platform.reloginFailed)
+            if (response == "" || history == "" || Platform.CheckBreakConnect(response) || Platform.reloginFailed)
             {
-                Platform.AgainLoginMain(LotteryKind, waander, 3, false);
+                Platform.AgainLoginMain(LotteryKind, response, 3, false);
                 return false;
             }
             Platform.failCount = 0;
-            FbaoOpenCode fbaoOpenCode = JsonConvert.DeserializeObject<FbaoOpenCode>(waander);
+            FbaoOpenCode fbaoOpenCode = JsonConvert.DeserializeObject<FbaoOpenCode>(response);
             string text3 = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_value;
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
-            bool flag = true;
+            bool noOverlap = true;
             foreach (lottery_result_history item in fbaoOpenCode.data.LotteryGame.lottery_result_history)
             {
                 if (item.game_result == null)
@@ -922,50 +922,50 @@ internal class TaskRunner
                 string value = item.cycle_value;
                 // Results are concatenated without a separator, except for PK10, 飞艇 and 11选5,
                 // which are joined with commas. No IsValidOpenCode check is applied.
-                string text5 = string.Join(string.Empty, item.game_result.ToArray());
+                string code = string.Join(string.Empty, item.game_result.ToArray());
                 if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇") || Context.LotteryName.Contains("11选5"))
                 {
-                    text5 = string.Join(",", item.game_result.ToArray());
+                    code = string.Join(",", item.game_result.ToArray());
                 }
                 else if (LotteryKind == LotteryType.BNBTCUPDOWN)
                 {
-                    decimal.TryParse(item.game_result[0], out var result);
-                    decimal.TryParse(item.game_result[1], out var result2);
-                    decimal d = result / result2;
-                    string text6 = "平";
-                    if (d > 0m)
+                    decimal.TryParse(item.game_result[0], out var change);
+                    decimal.TryParse(item.game_result[1], out var price);
+                    decimal ratio = change / price;
+                    string direction = "平";
+                    if (ratio > 0m)
                     {
-                        text6 = "涨";
+                        direction = "涨";
                     }
-                    else if (d < 0m)
+                    else if (ratio < 0m)
                     {
-                        text6 = "跌";
+                        direction = "跌";
                     }
-                    string text7 = "+";
-                    if (result < 0m)
+                    string sign = "+";
+                    if (change < 0m)
                     {
-                        text7 = string.Empty;
+                        sign = string.Empty;
                     }
-                    text5 = string.Format("{0} {1}{2:f2}({3:P2})", text6, text7, result, d);
+                    code = string.Format("{0} {1}{2:f2}({3:P2})", direction, sign, change, ratio);
                 }
-                string text8 = value + "\t" + text5;
-                text8 = FormatRecord(text8);
-                if (knownRecords.ContainsKey(text8))
+                string line = value + "\t" + code;
+                line = FormatRecord(line);
+                if (knownRecords.ContainsKey(line))
                 {
-                    bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
-                    flag = false;
+                    bAddData = !progressGate.IsListShown() || batch.Count > 0;
+                    noOverlap = false;
                     break;
                 }
-                if (!dictionary.ContainsKey(text8))
+                if (!batch.ContainsKey(line))
                 {
-                    dictionary[text8] = string.Empty;
+                    batch[line] = string.Empty;
                     Context.SavedCount++;
                 }
             }
-            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
             {
             }
-            AppendNewRecords(bAddData, dictionary);
+            AppendNewRecords(bAddData, batch);
             // The first poll takes Expect and ExpectID from lottery_cycle_now; later polls refresh
             // them only once last_cycle_game_result is present.
             if (string.IsNullOrEmpty(Platform.Expect))
@@ -1016,58 +1016,58 @@ internal class TaskRunner
         bool bAddData = false;
         Context.SavedCount = 0;
         Context.ParsedCount = 0;
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        string resp = "";
+        Dictionary<string, string> batch = new Dictionary<string, string>();
+        string response = "";
         try
         {
             string indexCode = Platform.GetIndexCode(LotteryKind);
             string lotteryLine = Platform.GetLotteryLine(LotteryKind, false);
             string postdata = "{\"OldIssueLength\":20}";
-            HttpHelper.GetResponse(ref resp, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
-            string text = AppHelpers.GetTextBetween(resp, "\"OldIssues\":[", "]", 0);
-            if (resp == "" || text == "" || Platform.CheckBreakConnect(resp))
+            HttpHelper.GetResponse(ref response, indexCode, "POST", postdata, lotteryLine, 10000, "UTF-8", true, false, "");
+            string oldIssues = AppHelpers.GetTextBetween(response, "\"OldIssues\":[", "]", 0);
+            if (response == "" || oldIssues == "" || Platform.CheckBreakConnect(response))
             {
-                Platform.AgainLoginMain(LotteryKind, resp, 10, false);
+                Platform.AgainLoginMain(LotteryKind, response, 10, false);
                 return false;
             }
             Platform.failCount = 0;
-            XhuiOpenCode xhuiOpenCode = JsonConvert.DeserializeObject<XhuiOpenCode>(resp);
+            XhuiOpenCode xhuiOpenCode = JsonConvert.DeserializeObject<XhuiOpenCode>(response);
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
-            bool flag = true;
+            bool noOverlap = true;
             foreach (OldIssue oldIssue in xhuiOpenCode.OldIssues)
             {
                 if (!string.IsNullOrEmpty(oldIssue.WinningNumber))
                 {
                     Context.ParsedCount++;
-                    string text4 = oldIssue.WinningNumber.Replace(",", string.Empty);
+                    string code = oldIssue.WinningNumber.Replace(",", string.Empty);
                     if (Context.LotteryName.Contains("PK10") || Context.LotteryName.Contains("飞艇"))
                     {
-                        text4 = oldIssue.WinningNumber;
+                        code = oldIssue.WinningNumber;
                     }
                     else if (Context.LotteryName.Contains("11选5"))
                     {
-                        text4 = oldIssue.WinningNumber;
+                        code = oldIssue.WinningNumber;
                     }
-                    string text5 = oldIssue.SerialNumber + "\t" + text4;
-                    text5 = FormatRecord(text5);
-                    if (knownRecords.ContainsKey(text5))
+                    string line = oldIssue.SerialNumber + "\t" + code;
+                    line = FormatRecord(line);
+                    if (knownRecords.ContainsKey(line))
                     {
-                        bAddData = !progressGate.IsListShown() || dictionary.Count > 0;
-                        flag = false;
+                        bAddData = !progressGate.IsListShown() || batch.Count > 0;
+                        noOverlap = false;
                         break;
                     }
-                    if (!dictionary.ContainsKey(text5))
+                    if (!batch.ContainsKey(line))
                     {
-                        dictionary[text5] = string.Empty;
+                        batch[line] = string.Empty;
                         Context.SavedCount++;
                     }
                 }
             }
-            if (flag && CheckResetNeeded(dictionary, ref bAddData))
+            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
             {
             }
             // Merging happens inside the try here, so an exception before it discards the batch.
-            AppendNewRecords(bAddData, dictionary);
+            AppendNewRecords(bAddData, batch);
 
             // Expect starts from CurrentIssue and advances to it when the tracked issue already
             // has a winning number or no longer appears in OldIssues.
@@ -1078,9 +1078,9 @@ internal class TaskRunner
             }
             else
             {
-                string text6 = xhuiOpenCode.OldIssues.FirstOrDefault(t => t.SerialNumber.Equals(Platform.Expect))?.WinningNumber;
-                var result1 = xhuiOpenCode?.OldIssues?.Exists(t => t.SerialNumber.Equals(Platform.Expect));
-                if (!string.IsNullOrEmpty(text6) || !result1.GetValueOrDefault())
+                string expectCode = xhuiOpenCode.OldIssues.FirstOrDefault(t => t.SerialNumber.Equals(Platform.Expect))?.WinningNumber;
+                var expectListed = xhuiOpenCode?.OldIssues?.Exists(t => t.SerialNumber.Equals(Platform.Expect));
+                if (!string.IsNullOrEmpty(expectCode) || !expectListed.GetValueOrDefault())
                 {
                     Platform.Expect = xhuiOpenCode.CurrentIssue.SerialNumber;
                     AppHelpers.NextExpect = Platform.Expect;
@@ -1145,23 +1145,23 @@ internal class TaskRunner
     {
         if (RequiredCount != 0)
         {
-            bool flag2 = pAddData.Count >= RequiredCount;
-            bool flag3 = false;
+            bool batchFull = pAddData.Count >= RequiredCount;
+            bool notNextIssue = false;
             if (pAddData.Count == 1)
             {
                 List<string> list = AppHelpers.GetKeys(pAddData);
-                string text = list[0].Split('\t')[0];
-                string text2 = GetLatestSerial();
-                if (AppHelpers.GetNextExpect(text2, "") != text)
+                string issue = list[0].Split('\t')[0];
+                string latestSerial = GetLatestSerial();
+                if (AppHelpers.GetNextExpect(latestSerial, "") != issue)
                 {
-                    flag3 = true;
+                    notNextIssue = true;
                 }
                 else
                 {
                     addData = true;
                 }
             }
-            if (flag2 || flag3)
+            if (batchFull || notNextIssue)
             {
                 Records.Clear();
                 ResultStore.Clear(Context.LotteryCode);
@@ -1206,14 +1206,14 @@ internal class TaskRunner
         string str_ = record;
         if (Context.LotteryCode == "PK10")
         {
-            string text = str_.Split('\t')[0];
-            string text2 = str_.Split('\t')[1];
-            string text3 = DateTime.Now.ToString("yyyy-MM-dd");
-            if (AppConfig.pk10ExpectDates.ContainsKey(text))
+            string issue = str_.Split('\t')[0];
+            string code = str_.Split('\t')[1];
+            string date = DateTime.Now.ToString("yyyy-MM-dd");
+            if (AppConfig.pk10ExpectDates.ContainsKey(issue))
             {
-                text3 = AppConfig.pk10ExpectDates[text];
+                date = AppConfig.pk10ExpectDates[issue];
             }
-            str_ = text3 + " " + text + "\t" + text2;
+            str_ = date + " " + issue + "\t" + code;
         }
         return str_;
     }
