@@ -149,7 +149,7 @@ internal class TaskRunner
     {
         if (FetchAndStore())
         {
-            Launcher.MainForm.Invoke(AppConfig.refreshList, new object[3] { Records, LotteryKind, CachedCount });
+            Launcher.MainForm.Invoke(AppConfig.refreshList, new object[] { Records, LotteryKind, CachedCount });
             return true;
         }
         return false;
@@ -315,12 +315,11 @@ internal class TaskRunner
         bool morePages = false;
         try
         {
-            string webDName = Context.LotteryCode;
             string uri = string.Empty;
             string key = string.Empty;
-            if (AppConfig.accountData.Configuration.LotteryMapping.TryGetValue(webDName, out key))
+            if (AppConfig.accountData.Configuration.LotteryMapping.TryGetValue(Context.LotteryCode, out key))
             {
-                uri = string.Format(string.Format("{0}/api/opencode/{1}/{2}/{3}", AppInfo.OpenCodeUrl, key, DownLoadTotal, DownLoadCount));
+                uri = string.Format("{0}/api/opencode/{1}/{2}/{3}", AppInfo.OpenCodeUrl, key, DownLoadTotal, DownLoadCount);
             }
             string response = "";
             int timeout = 10000;
@@ -333,8 +332,7 @@ internal class TaskRunner
             // is used without DecodeOpenData.
             if (!string.IsNullOrEmpty(key))
             {
-                string paramString = "FASHAO";
-                response = AppHelpers.DecodeOpenData(response, paramString);
+                response = AppHelpers.DecodeOpenData(response, "FASHAO");
             }
             // An empty answer or "-1" ends paging; "-1" additionally raises openCodeFailed.
             if (response == "" || response == "-1")
@@ -360,10 +358,7 @@ internal class TaskRunner
             {
                 // List.Contains scans the whole list, so lines repeated across pages are skipped
                 // at a cost linear in the size of Records for each line.
-                if (Records.Contains(line))
-                {
-                }
-                else
+                if (!Records.Contains(line))
                 {
                     Records.Add(line);
                     NewRecords.Add(line);
@@ -454,8 +449,8 @@ internal class TaskRunner
                     Context.ParsedCount++;
                     // The first line already in Records ends the scan. bAddData becomes true when
                     // earlier lines were collected or, with an empty batch, when
-                    // progressGate.IsListShown returns false; clearing noOverlap marks that overlap was
-                    // found.
+                    // progressGate.IsListShown returns false; clearing noOverlap marks that overlap
+                    // was found.
                     if (knownRecords.ContainsKey(line))
                     {
                         bAddData = !progressGate.IsListShown() || batch.Count > 0;
@@ -471,8 +466,9 @@ internal class TaskRunner
             }
             // CheckResetNeeded only runs when no overlap was found; its effect comes through the
             // ref argument and its return value is not used.
-            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
+            if (noOverlap)
             {
+                CheckResetNeeded(batch, ref bAddData);
             }
         }
         catch
@@ -552,8 +548,9 @@ internal class TaskRunner
                     }
                 }
             }
-            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
+            if (noOverlap)
             {
+                CheckResetNeeded(batch, ref bAddData);
             }
         }
         catch (WebException ex)
@@ -646,8 +643,9 @@ internal class TaskRunner
                     }
                 }
             }
-            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
+            if (noOverlap)
             {
+                CheckResetNeeded(batch, ref bAddData);
             }
             // On the first poll Expect is taken from OddsRestrict.SerialNumber. Later it advances
             // to that value only when the current Expect already has a winning number in OldIssues
@@ -758,8 +756,9 @@ internal class TaskRunner
                     }
                 }
             }
-            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
+            if (noOverlap)
             {
+                CheckResetNeeded(batch, ref bAddData);
             }
         }
         catch (WebException ex)
@@ -807,7 +806,7 @@ internal class TaskRunner
             // Expect moves to next.issue only when the first drawing already carries an opencode.
             if (!string.IsNullOrEmpty(latest.opencode))
             {
-                Platform.Expect = drawings.FirstOrDefault().next.issue;
+                Platform.Expect = latest.next.issue;
                 AppHelpers.NextExpect = Platform.Expect;
             }
             HttpHelper.GetResponse1(ref response, indexCode, "GET", "", indexLine, 10000, "UTF-8", true, "", false);
@@ -848,8 +847,9 @@ internal class TaskRunner
                     Context.SavedCount++;
                 }
             }
-            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
+            if (noOverlap)
             {
+                CheckResetNeeded(batch, ref bAddData);
             }
         }
         catch (WebException ex)
@@ -885,19 +885,16 @@ internal class TaskRunner
         Context.ParsedCount = 0;
         Dictionary<string, string> batch = new Dictionary<string, string>();
         string response = "";
-        string indexCode;
-        string indexLine;
-        string postdata;
         try
         {
-            indexCode = Platform.GetIndexCode(LotteryKind);
-            indexLine = Platform.GetIndexLine();
+            string indexCode = Platform.GetIndexCode(LotteryKind);
+            string indexLine = Platform.GetIndexLine();
             int rowCount = 20;
             // The template avoids literal braces for string.Format: round brackets stand where
             // braces would be and square brackets where round ones would be. After formatting and
             // ReplacePostdataChar, the square brackets are turned back into round ones.
             string template = "(\"operationName\":\"GetLotteryCycle\",\"variables\":(\"game_id\":{0},\"row_count\":{1}),\"query\":\"query GetLotteryCycle[$game_id: Int!, $row_count: Int] (\n  LotteryGame[game_id: $game_id] (\n    game_id\n    game_value\n    lottery_cycle_now (\n      now_cycle_id\n      now_cycle_value\n      now_cycle_count_down\n      last_cycle_value\n      last_cycle_game_result\n      future_cycle_list (\n        cycle_id\n        cycle_value\n        __typename\n      )\n      __typename\n    )\n    lottery_result_history[row_count: $row_count] (\n      cycle_value\n      game_result\n      open_time\n      __typename\n    )\n    __typename\n  )\n)\n\")";
-            postdata = string.Format(template, Platform.GetBetsLotteryID(LotteryKind), rowCount);
+            string postdata = string.Format(template, Platform.GetBetsLotteryID(LotteryKind), rowCount);
             postdata = Platform.ReplacePostdataChar(postdata).Replace("[", "(").Replace("]", ")");
             HttpHelper.GetResponse1(ref response, indexCode, "POST", postdata, indexLine, 10000, "UTF-8", true, "", false);
             string history = AppHelpers.GetTextBetween(response, "\"lottery_result_history\":[{", "}]", 0);
@@ -909,7 +906,6 @@ internal class TaskRunner
             }
             Platform.failCount = 0;
             FbaoOpenCode fbaoOpenCode = JsonConvert.DeserializeObject<FbaoOpenCode>(response);
-            string text3 = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_value;
             Dictionary<string, string> knownRecords = AppHelpers.ToLineDictionary(Records);
             bool noOverlap = true;
             foreach (lottery_result_history item in fbaoOpenCode.data.LotteryGame.lottery_result_history)
@@ -919,7 +915,6 @@ internal class TaskRunner
                     continue;
                 }
                 Context.ParsedCount++;
-                string value = item.cycle_value;
                 // Results are concatenated without a separator, except for PK10, 飞艇 and 11选5,
                 // which are joined with commas. No IsValidOpenCode check is applied.
                 string code = string.Join(string.Empty, item.game_result.ToArray());
@@ -948,7 +943,7 @@ internal class TaskRunner
                     }
                     code = string.Format("{0} {1}{2:f2}({3:P2})", direction, sign, change, ratio);
                 }
-                string line = value + "\t" + code;
+                string line = item.cycle_value + "\t" + code;
                 line = FormatRecord(line);
                 if (knownRecords.ContainsKey(line))
                 {
@@ -962,8 +957,9 @@ internal class TaskRunner
                     Context.SavedCount++;
                 }
             }
-            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
+            if (noOverlap)
             {
+                CheckResetNeeded(batch, ref bAddData);
             }
             AppendNewRecords(bAddData, batch);
             // The first poll takes Expect and ExpectID from lottery_cycle_now; later polls refresh
@@ -974,15 +970,11 @@ internal class TaskRunner
                 Platform.ExpectID = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_id;
                 AppHelpers.NextExpect = Platform.Expect;
             }
-            else
+            else if (fbaoOpenCode.data?.LotteryGame?.lottery_cycle_now.last_cycle_game_result != null)
             {
-                var result4 = fbaoOpenCode.data?.LotteryGame?.lottery_cycle_now.last_cycle_game_result != null;
-                if (result4)
-                {
-                    Platform.Expect = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_value;
-                    Platform.ExpectID = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_id;
-                    AppHelpers.NextExpect = Platform.Expect;
-                }
+                Platform.Expect = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_value;
+                Platform.ExpectID = fbaoOpenCode.data.LotteryGame.lottery_cycle_now.now_cycle_id;
+                AppHelpers.NextExpect = Platform.Expect;
             }
         }
         catch (WebException ex)
@@ -1063,8 +1055,9 @@ internal class TaskRunner
                     }
                 }
             }
-            if (noOverlap && CheckResetNeeded(batch, ref bAddData))
+            if (noOverlap)
             {
+                CheckResetNeeded(batch, ref bAddData);
             }
             // Merging happens inside the try here, so an exception before it discards the batch.
             AppendNewRecords(bAddData, batch);
@@ -1149,10 +1142,8 @@ internal class TaskRunner
             bool notNextIssue = false;
             if (pAddData.Count == 1)
             {
-                List<string> list = AppHelpers.GetKeys(pAddData);
-                string issue = list[0].Split('\t')[0];
-                string latestSerial = GetLatestSerial();
-                if (AppHelpers.GetNextExpect(latestSerial, "") != issue)
+                string issue = AppHelpers.GetKeys(pAddData)[0].Split('\t')[0];
+                if (AppHelpers.GetNextExpect(GetLatestSerial(), "") != issue)
                 {
                     notNextIssue = true;
                 }
@@ -1203,19 +1194,18 @@ internal class TaskRunner
     /// </summary>
     private string FormatRecord(string record)
     {
-        string str_ = record;
         if (Context.LotteryCode == "PK10")
         {
-            string issue = str_.Split('\t')[0];
-            string code = str_.Split('\t')[1];
+            string issue = record.Split('\t')[0];
+            string code = record.Split('\t')[1];
             string date = DateTime.Now.ToString("yyyy-MM-dd");
             if (AppConfig.pk10ExpectDates.ContainsKey(issue))
             {
                 date = AppConfig.pk10ExpectDates[issue];
             }
-            str_ = date + " " + issue + "\t" + code;
+            record = date + " " + issue + "\t" + code;
         }
-        return str_;
+        return record;
     }
 
     /// <summary>
@@ -1233,18 +1223,13 @@ internal class TaskRunner
     }
 
     /// <summary>
-    /// True outside OpenData mode; in OpenData mode only when platformLotteryCodes maps this platform's
-    /// PTName to this lottery code. A missing PTName key throws, which the callers' catch turns
-    /// into a false return.
+    /// True outside OpenData mode; in OpenData mode only when platformLotteryCodes maps this
+    /// platform's PTName to this lottery code. A missing PTName key throws, which the callers'
+    /// catch turns into a false return.
     /// </summary>
     private bool ShouldRelogin()
     {
-        bool result = false;
-        if (AppConfig.appType != AppType.OpenData || AppConfig.platformLotteryCodes[Platform.PTName] == Context.LotteryCode)
-        {
-            result = true;
-        }
-        return result;
+        return AppConfig.appType != AppType.OpenData || AppConfig.platformLotteryCodes[Platform.PTName] == Context.LotteryCode;
     }
 
     /// <summary>
@@ -1268,15 +1253,12 @@ internal class TaskRunner
         {
             if (AppConfig.appType == AppType.OpenData && Records.Count > 0)
             {
-                string text = Records[0];
-                string[] array = text.Split('\t');
-                string str = array[0];
+                string expect = Records[0].Split('\t')[0];
                 if (LotteryKind == LotteryType.PK10)
                 {
-                    string[] array2 = str.Split(' ');
-                    str = array2[1];
+                    expect = expect.Split(' ')[1];
                 }
-                LastExpect = AppHelpers.GetNextExpect(str, Context.LotteryCode);
+                LastExpect = AppHelpers.GetNextExpect(expect, Context.LotteryCode);
             }
         }
         catch
