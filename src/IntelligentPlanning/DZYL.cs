@@ -118,7 +118,7 @@ namespace IntelligentPlanning
                                     
                                     str = string.Join(":", dzs.ToArray());
                                     PrizeStorage.Add(key, str);
-                                    return str.ToString();
+                                    return str;
                                 }
 
                                 decimal pl = decimal.Parse(tempRule.peilv);
@@ -190,8 +190,8 @@ namespace IntelligentPlanning
                 username = pID,
                 password = pW
             };
-            HttpStatusCode code1 = HttpHelper.GetResponse1(ref responseText, GetLoginLine(), "POST", input.ToJson(), GetLoginLine(), 10000, "UTF-8", true, "", false);
-            if (code1 != HttpStatusCode.OK)
+            HttpStatusCode statusCode = HttpHelper.GetResponse1(ref responseText, GetLoginLine(), "POST", input.ToJson(), GetLoginLine(), 10000, "UTF-8", true, "", false);
+            if (statusCode != HttpStatusCode.OK)
             {
                 pHint = "登录失败";
                 return false;
@@ -291,8 +291,8 @@ namespace IntelligentPlanning
                             }
 
                             List<string> pNumberList = plan.GetPTNumberList(dictionary[playName]);
-                            int num4 = Convert.ToInt32(plan.AutoTimes(playName, true)); // unit倍数
-                            int num5 = CommonMethod.GetBetsCodeCount(plan.GetPTNumberList(dictionary[playName]), plan.Play, plan.RXWZ); // 注数                        
+                            int times = Convert.ToInt32(plan.AutoTimes(playName, true)); // unit倍数
+                            int betCount = CommonMethod.GetBetsCodeCount(plan.GetPTNumberList(dictionary[playName]), plan.Play, plan.RXWZ); // 注数                        
 
                             decimal unit = Math.Round((decimal)plan.Money, 9);// unit金额
                                                                    
@@ -314,7 +314,7 @@ namespace IntelligentPlanning
                                 }
                             }
 
-                            decimal money = num4 * unit * num5;
+                            decimal money = times * unit * betCount;
 
                             string numberStr = GetNumberList1(pNumberList, plan.Play);
                             int rxResult = plan.RXWZ?.Count ?? 0;
@@ -330,8 +330,8 @@ namespace IntelligentPlanning
                                 bet_no = plan.CurrentExpect,
                                 bet_number = numberStr,
                                 money_unit = unit,
-                                zhushu = num5,
-                                multiple = num4,
+                                zhushu = betCount,
+                                multiple = times,
                                 money = money
                             };
 
@@ -357,9 +357,9 @@ namespace IntelligentPlanning
                 HttpHelper.GetResponse1(ref responseText, url, "POST", addBet.ToJson(), url, AppInfo.BetTimeout, "UTF-8", true, "", true);
 
                 DzylAddBetResponse applyBetResponse = JsonConvert.DeserializeObject<DzylAddBetResponse>(responseText);
-                bool flag = applyBetResponse.code == 200;
+                bool success = applyBetResponse.code == 200;
                 pHint = applyBetResponse.data ?? applyBetResponse.msg;
-                return flag;
+                return success;
 
             }
             catch (Exception ex)

@@ -27,13 +27,13 @@ namespace WebLog
                 var obj = new { projectName = PROJECT_NAME, level = sLevel, tag = string.Format(TAG, ProductName), msg = sMessage };
                 try
                 {
-                    string s = JsonConvert.SerializeObject(obj);
+                    string json = JsonConvert.SerializeObject(obj);
                     using (WebClient client = new WebClient())
                     {
                         client.Encoding = Encoding.UTF8;
                         client.Headers.Add("User-Agent", "Mozilla/5.0 (Windows NT 10.0; WOW64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/45.0.2454.101 Safari/537.36");
                         client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                        string result = client.UploadString(LOG_URL, s);
+                        client.UploadString(LOG_URL, json);
                     }
                 }
                 catch (Exception)

@@ -16,7 +16,7 @@ namespace 奇亿挂机软件
 
         private void FormQiHao_Load(object sender, EventArgs e)
         {
-            this.Text=AppHelpers.GetFormCaption(Text);
+            this.Text = AppHelpers.GetFormCaption(Text);
         }
     }
 }
